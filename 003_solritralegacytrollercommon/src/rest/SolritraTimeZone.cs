@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
+
+namespace solritra.legacy.troller.common.rest
+{
+    [Serializable]
+    [XmlRoot("timezone")]
+    public class SolritraTimeZone : IComparable<SolritraTimeZone>
+    {
+        /// <summary>
+        /// The numeric defaults of -1 stay in place until set, so an object that was never filled
+        /// in serializes its offsets and local id as -1.
+        /// </summary>
+        private long _localId = -1;
+        /// <summary>
+        /// String fields start as empty rather than null, so CompareTo can call CompareTo on them
+        /// without a null check on this side.
+        /// </summary>
+        private string _id = "";
+        private string _displayName = "";
+        private string _shortName = "";
+        private string _dstShortName = "";
+        private string _longName = "";
+        private string _dstLongName = "";
+        private string _utcName = "";
+        private long _rawOffset = -1;
+        private long _offset = -1;
+        private bool _inDST;
+        private bool _usesDST;
+
+        public SolritraTimeZone()
+        {
+        }
+
+        public long localId
+        {
+            get => _localId;
+            set => _localId = value;
+        }
+
+        public string id
+        {
+            get => _id;
+            set => _id = value;
+        }
+
+        public string displayName
+        {
+            get => _displayName;
+            set => _displayName = value;
+        }
+
+        public string shortName
+        {
+            get => _shortName;
+            set => _shortName = value;
+        }
+
+        public string dstShortName
+        {
+            get => _dstShortName;
+            set => _dstShortName = value;
+        }
+
+        public string longName
+        {
+            get => _longName;
+            set => _longName = value;
+        }
+
+        public string dstLongName
+        {
+            get => _dstLongName;
+            set => _dstLongName = value;
+        }
+
+        public string utcName
+        {
+            get => _utcName;
+            set => _utcName = value;
+        }
+
+        public long rawOffset
+        {
+            get => _rawOffset;
+            set => _rawOffset = value;
+        }
+
+        public long offset
+        {
+            get => _offset;
+            set => _offset = value;
+        }
+
+        public bool inDST
+        {
+            get => _inDST;
+            set => _inDST = value;
+        }
+
+        public bool usesDST
+        {
+            get => _usesDST;
+            set => _usesDST = value;
+        }
+
+        /// <summary>
+        /// Only id, shortName, dstShortName, dstLongName, offset, rawOffset and inDST affect the
+        /// result. displayName, longName, utcName, localId and usesDST are ignored. The result is 0
+        /// only when every compared field matches.
+        /// </summary>
+        public int CompareTo(SolritraTimeZone other)
+        {
+            if (id.CompareTo(other.id) != 0)
+                return -1;
+            if (shortName.CompareTo(other.shortName) != 0)
+                return -1;
+            if (dstShortName.CompareTo(other.dstShortName) != 0)
+                return -1;
+            if (dstLongName.CompareTo(other.dstLongName) != 0)
+                return -1;
+            if (offset != other.offset)
+                return -1;
+            if (rawOffset != other.rawOffset)
+                return -1;
+            return inDST != other.inDST ? -1 : 0;
+        }
+
+        /// <summary>
+        /// Adding an empty prefix mapped to an empty namespace stops the serializer from writing
+        /// the xsi and xsd declarations on the root. Because the output goes through a
+        /// StringWriter, the XML declaration names UTF-16 as the encoding.
+        /// </summary>
+        public string toXmlString()
+        {
+            var xmlns = new XmlSerializerNamespaces();
+            xmlns.Add(string.Empty, string.Empty);
+            var xmlSerializer = new XmlSerializer(GetType());
+            var stringBuilder = new StringBuilder();
+            using (TextWriter writer = new StringWriter(stringBuilder))
+                xmlSerializer.Serialize(writer, this, xmlns);
+            return stringBuilder.ToString();
+        }
+    }
+}
