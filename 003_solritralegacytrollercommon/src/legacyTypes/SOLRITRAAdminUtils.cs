@@ -24,6 +24,13 @@ namespace solritra.legacy.troller.common.legacyTypes
         MainTroll
     }
 
+    public enum PluginToSOLRITRAOperation
+    {
+        Add,
+        Update,
+        Delete
+    }
+
     public enum SOLRITRARecurrenceEnd
     {
         EndsOnEndDate,

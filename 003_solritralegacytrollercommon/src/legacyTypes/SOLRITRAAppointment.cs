@@ -397,6 +397,14 @@ namespace solritra.legacy.troller.common.legacyTypes
         }
 
         /// <summary>
+        /// Returns this same instance, as SOLRITRARoom.GetObject does.
+        /// </summary>
+        public object GetObject()
+        {
+            return this;
+        }
+
+        /// <summary>
         /// Maps the daily reference selection to a noun. Values without a case give "unknown"
         /// rather than throwing.
         /// </summary>

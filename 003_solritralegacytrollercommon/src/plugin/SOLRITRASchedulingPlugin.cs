@@ -126,8 +126,10 @@ namespace solritra.legacy.troller.common.plugin
             return seperator;
         }
         /// <summary>
-        /// Returns 0 on success, -1 when the ProgID is not registered, and -2 when creating the
-        /// object threw. The plugin argument is non-null only when the result is 0.
+        /// Returns 0 on success, and -2 when the ProgID is not registered or creating the object
+        /// threw. The plugin argument is non-null only when the result is 0. CreateObject activates
+        /// by ProgID on Windows, and elsewhere creates the class whose ProgId attribute fits from
+        /// an assembly in the program's folder.
         /// </summary>
         private int instantiatePlugin(string pluginName, ref solritra.legacy.troller.common.misc.CLateBinding plugin)
         {
@@ -139,12 +141,7 @@ namespace solritra.legacy.troller.common.plugin
             string scheduleplugin = pluginName + ".SCHPlugin";
             try
             {
-                Type plugInType = Type.GetTypeFromProgID(scheduleplugin);
-                if (plugInType == null)
-                {
-                    return -1;
-                }
-                object boundObject = Activator.CreateInstance(plugInType);
+                object boundObject = Microsoft.VisualBasic.Interaction.CreateObject(scheduleplugin, "");
                 plugin = new solritra.legacy.troller.common.misc.CLateBinding(boundObject);
                 return 0;
             }
@@ -454,7 +451,7 @@ namespace solritra.legacy.troller.common.plugin
                 solritra.legacy.troller.common.legacyTypes.SOLRITRAAppointment appt = (solritra.legacy.troller.common.legacyTypes.SOLRITRAAppointment)iAppt;
                 log.Debug("   AddAppointment in Troller: " + appt.idRoomID + "-" + appt.idSCHAppointmentID);
                 BookingDto dto = new BookingDto(appt, getAttendeeSeparator(),Name);
-                dto.operation = BookingDto.ACTION.ADD;
+                dto.operation = PluginToSOLRITRAOperation.Add;
               
                 // The event is raised synchronously. If there are no subscribers the event is null
                 // and this throws, which the catch below swallows.
@@ -486,7 +483,7 @@ namespace solritra.legacy.troller.common.plugin
                 SOLRITRAAppointment appt = (SOLRITRAAppointment)iAppt;
                 log.Debug("   ModifyAppointment in Troller: " + appt.idRoomID + "-" + appt.idSCHAppointmentID);
                 BookingDto dto = new BookingDto(appt, getAttendeeSeparator(), Name);
-                dto.operation = BookingDto.ACTION.MODIFY;
+                dto.operation = PluginToSOLRITRAOperation.Update;
 
                 profileUpdateEvent(appt.idRoomID, dto);
             }
@@ -505,7 +502,7 @@ namespace solritra.legacy.troller.common.plugin
                 log.Debug("   ModifyAppointment: " + appt.idRoomID + "-" + appt.idSCHAppointmentID);
                 BookingDto dto = new BookingDto(appt, getAttendeeSeparator(), Name);
                 
-                dto.operation = BookingDto.ACTION.MODIFY;
+                dto.operation = PluginToSOLRITRAOperation.Update;
 
                 profileUpdateEvent(appt.idRoomID, dto);
             }
@@ -520,7 +517,7 @@ namespace solritra.legacy.troller.common.plugin
         {
             log.DebugFormat("   DeleteAppointment:  extId = {0}, roomId = {1} ",externalAppointmentID, roomId);
             BookingDto dto = new BookingDto();
-            dto.operation = BookingDto.ACTION.DELETE;
+            dto.operation = PluginToSOLRITRAOperation.Delete;
             // Deleted occurrences arrive as one comma-separated id made of a marker, the external
             // event id, and the occurrence start in .NET ticks. Indexes 1 and 2 are read directly,
             // so the id must have at least three parts.
@@ -653,7 +650,7 @@ namespace solritra.legacy.troller.common.plugin
             // timestamp of 10:00 is sent as 09:55.
             TimeStamp = TimeStamp.AddMinutes(-5);
             log.Debug("RemoveOldAppointments: " + RoomID + " -- " + TimeStamp);
-            uint nRemoved = trollCycleRestClient.deleteBookingsForResourceProfileAndDate(RoomID, TimeStamp);
+            long nRemoved = trollCycleRestClient.deleteBookingsForResourceProfileAndDate(RoomID, TimeStamp);
 
             return (int)nRemoved;
         }

@@ -69,6 +69,9 @@ namespace solritra.legacy.troller.common.rest
         [XmlIgnore]
         public bool isLastOccurrence { get; set; }
 
+        [XmlIgnore]
+        public PluginToSOLRITRAOperation operation { get; set; }
+
         [XmlElement("event")]
         public EventDto eventDto { get; set; } = new EventDto();
 

@@ -1,4 +1,5 @@
 using RestSharp;
+using RestSharp.Authenticators;
 using System;
 using System.Net;
 
