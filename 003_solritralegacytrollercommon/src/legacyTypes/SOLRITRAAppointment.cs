@@ -451,8 +451,7 @@ namespace solritra.legacy.troller.common.legacyTypes
             if (RecSaturday) { DayNameList.Add("Saturday"); };
 
             // When more than one day is set, every name but the last gets a trailing ", " and the
-            // last is preceded by " and ". The separators are simply joined together, so the
-            // output follows exactly from these two strings.
+            // last is preceded by "and ", for example "Monday, Wednesday, and Friday".
             if (DayNameList.Count > 1)
             {
                 for (int index = 0; index < DayNameList.Count; index++)
@@ -464,7 +463,7 @@ namespace solritra.legacy.troller.common.legacyTypes
                     else
                     {
 
-                        temp = temp + " and " + (string)DayNameList[index];
+                        temp = temp + "and " + (string)DayNameList[index];
                     }
                 }
             }
@@ -477,8 +476,7 @@ namespace solritra.legacy.troller.common.legacyTypes
         }
 
         /// <summary>
-        /// An unknown index maps to an empty string, not "unknown", so the pattern then has a
-        /// double space after "the".
+        /// An unknown index maps to "unknown", as in the sibling mappers.
         /// </summary>
         private string GetDayIndexString(SOLRITRADayIndex DayIndex)
         {
@@ -502,7 +500,7 @@ namespace solritra.legacy.troller.common.legacyTypes
                     temp = "last";
                     break;
                 default:
-                    temp = "";
+                    temp = "unknown";
                     break;
             }
 

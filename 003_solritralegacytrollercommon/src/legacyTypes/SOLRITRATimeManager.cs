@@ -50,10 +50,9 @@ namespace solritra.legacy.troller.common.legacyTypes
             }
 
 
-            // The zone offset is in milliseconds and is added, not subtracted, even though this
-            // converts toward UTC; supportDLS is not used. With an offset of 3600000 (one hour),
-            // 10:00 becomes 11:00.
-            return dateTime.AddMilliseconds(this.currentTimeZone.offset);
+            // The zone offset is in milliseconds and is subtracted, since this converts toward UTC;
+            // supportDLS is not used. With an offset of 3600000 (one hour), 10:00 becomes 09:00.
+            return dateTime.AddMilliseconds(-this.currentTimeZone.offset);
         }
 
         [ComVisible(true)]
@@ -69,8 +68,8 @@ namespace solritra.legacy.troller.common.legacyTypes
                 timeZones = null;
             }
 
-            // This adds the same offset in the same direction as GetUTC, so GetUTC followed by
-            // this does not return the starting time; supportDls is not used.
+            // This adds the offset that GetUTC subtracts, so GetUTC followed by this returns the
+            // starting time; supportDls is not used.
             DateTime newDT = utctime.AddMilliseconds(this.currentTimeZone.offset);
             return newDT;
 
@@ -96,7 +95,7 @@ namespace solritra.legacy.troller.common.legacyTypes
         }
         
         /// <summary>
-        /// Uses the machine's local clock, not UTC, as the base before adding the zone offset.
+        /// Uses UTC as the base before adding the zone offset, as ConvertUTCtoLocal does.
         /// </summary>
         public DateTime GetCurrentLocalTime(int tzId = 0, bool supportDls = true)
         {
@@ -111,7 +110,7 @@ namespace solritra.legacy.troller.common.legacyTypes
                 timeZones = null;
             }
             
-            DateTime dt = System.DateTime.Now.AddMilliseconds(this.currentTimeZone.offset);
+            DateTime dt = System.DateTime.UtcNow.AddMilliseconds(this.currentTimeZone.offset);
             return dt;
 
         }

@@ -372,7 +372,7 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             TZData data = new TZData();
             solritra.legacy.troller.common.rest.SolritraTimeZone tz = getSolritraTimeZone(timezoneID);
-            data.DaylightName = tz.longName;
+            data.DaylightName = tz.dstLongName;
             data.StandardName = tz.longName;
             data.SupportsDLS = tz.usesDST;
             data.DLSEnabled = tz.inDST;

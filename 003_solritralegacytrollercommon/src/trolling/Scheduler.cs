@@ -135,7 +135,7 @@ namespace solritra.legacy.troller.common.trolling
             // This plugin is held to a single SchedulerProcessor for the whole process life. The
             // main worker is created once in initialize and reused, and ad-hoc requests are routed
             // to it.
-            if (String.Equals(pluginName.ToLower(), "rmsnovellgroupwiseplugin"))
+            if (String.Equals(pluginName.ToLower(), PluginConstants.GROUPWISE.ToLower()))
             {
                 this.requiresOneWorker = true;
             }
