@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security;
+using System.Threading;
 using solritra.legacy.troller.common.configuration;
 using solritra.legacy.troller.common.misc;
 using solritra.stubs;
@@ -41,6 +45,81 @@ namespace solritra.legacy.troller.tests
             ini.SetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_USER, "troller");
             ini.SetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_PASSWORD, Encryption.Encrypt("secret"));
             ini.SetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_TROLLER_ID, "T1");
+        }
+
+        /// <summary>
+        /// Registers the stand-in plugin with a calendar file that holds these bookings.
+        /// </summary>
+        public void useCalendar(params string[] bookings)
+        {
+            string calendarFile = Path.Combine(Path.GetDirectoryName(INIFile.configFile), "calendar.xml");
+            writeCalendar(bookings);
+            INIFile ini = new INIFile(INIFile.configFile);
+            ini.SetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "Name", "SOLRITRAStubPlugin");
+            ini.SetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "CalendarFile", calendarFile);
+        }
+
+        public void writeCalendar(params string[] bookings)
+        {
+            string calendarFile = Path.Combine(Path.GetDirectoryName(INIFile.configFile), "calendar.xml");
+            File.WriteAllText(calendarFile, "<calendar>" + string.Concat(bookings) + "</calendar>");
+        }
+
+        /// <summary>
+        /// A calendar booking tomorrow (UTC), from the start hour for the given minutes.
+        /// </summary>
+        public static string booking(string room, string id, string subject, double startHour, int minutes)
+        {
+            DateTime start = DateTime.UtcNow.Date.AddDays(1).AddHours(startHour);
+            return string.Format(CultureInfo.InvariantCulture, "<booking room=\"{0}\" id=\"{1}\" subject=\"{2}\" start=\"{3:yyyy-MM-ddTHH:mm:ssZ}\" end=\"{4:yyyy-MM-ddTHH:mm:ssZ}\" organizer=\"Ann\" attendees=\"Bob,Cy\" />",
+                room, id, subject, start, start.AddMinutes(minutes));
+        }
+
+        public static resourceProfile profile(long id, string name, bool mapped)
+        {
+            return new resourceProfile { id = id, externalId = "R" + id, friendlyName = name, mapped = mapped };
+        }
+
+        public static void writeProfiles(params resourceProfile[] list)
+        {
+            resourceProfiles profiles = new resourceProfiles();
+            profiles.AddRange(list);
+            XMLFileSerializer.SerializeToXML(profiles, resourceProfiles.resourceProfileDataFile);
+        }
+
+        public static resourceProfiles readProfiles()
+        {
+            return XMLFileSerializer.DeserializeFromXML<resourceProfiles>(resourceProfiles.resourceProfileDataFile);
+        }
+
+        /// <summary>
+        /// Puts a troller message on the server, as its UI or a panel would.
+        /// </summary>
+        public void postMessage(string command, string message)
+        {
+            WebClient client = new WebClient();
+            client.Credentials = new NetworkCredential("troller", "secret");
+            client.Headers[HttpRequestHeader.ContentType] = "application/xml";
+            client.UploadString(url + "/api/v2/trollers/T1/messages", "<trollerMessage><command>" + command + "</command><message>" + SecurityElement.Escape(message) + "</message></trollerMessage>");
+        }
+
+        /// <summary>
+        /// Polls the condition, under the server's lock, for at most 30 seconds.
+        /// </summary>
+        public bool waitFor(Func<SolritraServer, bool> condition)
+        {
+            for (DateTime end = DateTime.UtcNow.AddSeconds(30); DateTime.UtcNow < end; Thread.Sleep(100))
+            {
+                lock (server)
+                {
+                    try
+                    {
+                        if (condition(server)) return true;
+                    }
+                    catch (Exception) { }
+                }
+            }
+            return false;
         }
 
         public void Dispose()

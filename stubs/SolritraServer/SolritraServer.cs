@@ -127,7 +127,7 @@ namespace solritra.stubs
                     }
                     string text = answer == null ? "" : toXml(answer);
                     Console.WriteLine("{0} {1} -> {2}", method, target, status);
-                    lock (calls)
+                    lock (this)
                     {
                         calls.Add(method + " " + target + " " + status);
                     }
