@@ -331,9 +331,7 @@ namespace solritra.stubs
                     return 200;
                 case "DELETE resources/*/bookings/*":
                     long before = long.Parse(seg[5]);
-                    List<string> old = bookings.Where(b => b.Value.Key.ToString() == seg[3] && b.Value.Value.bookingAuxiliary.lastTrollMillis < before).Select(b => b.Key).ToList();
-                    old.ForEach(key => bookings.Remove(key));
-                    answer = new BookingCountDto { count = old.Count };
+                    answer = new BookingCountDto { count = removeBookings((profileId, b) => profileId.ToString() == seg[3] && b.bookingAuxiliary.lastTrollMillis < before) };
                     return 200;
                 case "GET bookings/ext/*":
                     KeyValuePair<long, BookingDto> stored;
@@ -349,9 +347,9 @@ namespace solritra.stubs
                 case "DELETE bookings/ext/*":
                     return bookings.Remove(seg[4]) ? 204 : 404;
                 case "DELETE events/ext/*":
-                    return removeBookings(b => b.eventDto.hashedExternalEventId == seg[4]);
+                    return removeBookings((profileId, b) => b.eventDto.hashedExternalEventId == seg[4]) > 0 ? 204 : 404;
                 case "DELETE events/ext/*/bookings/*":
-                    return removeBookings(b => b.eventDto.hashedExternalEventId == seg[4] && b.startDateTimeMillis.ToString() == seg[6]);
+                    return removeBookings((profileId, b) => b.eventDto.hashedExternalEventId == seg[4] && b.startDateTimeMillis.ToString() == seg[6]) > 0 ? 204 : 404;
                 case "POST emails":
                     EmailMessageDto email = fromXml<EmailMessageDto>(body);
                     emails.Add(email);
@@ -382,11 +380,14 @@ namespace solritra.stubs
             return bookings.Values.Where(b => b.Key.ToString() == profileId).Select(b => b.Value);
         }
 
-        private int removeBookings(Func<BookingDto, bool> match)
+        /// <summary>
+        /// Removes the bookings that match (profile id, booking) and gives their count.
+        /// </summary>
+        private int removeBookings(Func<long, BookingDto, bool> match)
         {
-            List<string> keys = bookings.Where(b => match(b.Value.Value)).Select(b => b.Key).ToList();
+            List<string> keys = bookings.Where(b => match(b.Value.Key, b.Value.Value)).Select(b => b.Key).ToList();
             keys.ForEach(key => bookings.Remove(key));
-            return keys.Count > 0 ? 204 : 404;
+            return keys.Count;
         }
 
         private ServerInfo serverInfo()

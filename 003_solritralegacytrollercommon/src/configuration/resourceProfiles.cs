@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Xml.Serialization;
 
 namespace solritra.legacy.troller.common.configuration
@@ -12,18 +11,11 @@ namespace solritra.legacy.troller.common.configuration
     public class resourceProfiles : List<resourceProfile>
     {
         /// <summary>
-        /// Same folder rule as INIFile.configFile.
+        /// Lies in the folder of INIFile.configFile.
         /// </summary>
         public static string resourceProfileDataFile
         {
-            get
-            {
-                return System.IO.Path.Combine(
-                    System.Environment.GetFolderPath(
-                    System.Environment.SpecialFolder.CommonApplicationData),
-                    Convert.ToString(ConfigurationManager.AppSettings["configPath"]),
-                    "LegacyTrollerProfiles.xml");
-            }
+            get { return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(INIFile.configFile), "LegacyTrollerProfiles.xml"); }
         }
 
         public resourceProfile findProfileByProfileId(long id)
