@@ -114,6 +114,20 @@ namespace solritra.legacy.troller.tests
             }
         }
 
+        [Fact]
+        public void RegisterRecordsThePluginByName()
+        {
+            using (new Fixture())
+            using (MainForm form = open())
+            {
+                find<ComboBox>(form, "plugin").Text = "SOLRITRAStubPlugin";
+                Assert.Equal("Registered SOLRITRA calendar file stand-in plugin 1.0", click(form, "Register"));
+                Assert.Equal("SOLRITRAStubPlugin", new INIFile(INIFile.configFile).GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "Name"));
+                find<ComboBox>(form, "plugin").Text = "NoSuchPlugin";
+                Assert.Equal("Unable to register the plugin NoSuchPlugin", click(form, "Register"));
+            }
+        }
+
         private static List<WebService.OnReceiveDataEventArgs> receive(WebService service, string session)
         {
             List<WebService.OnReceiveDataEventArgs> events = new List<WebService.OnReceiveDataEventArgs>();

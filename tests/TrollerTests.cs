@@ -193,6 +193,30 @@ namespace solritra.legacy.troller.tests
         }
 
         [Fact]
+        public void HeartbeatReconnectsWhenTheServerIsBack()
+        {
+            using (Fixture f = new Fixture())
+            {
+                Fixture.writeProfiles(Fixture.profile(1, "Room 1", false));
+                f.useCalendar(Fixture.booking("Room 1", "b1", "Review", 9, 60));
+                int port = new Uri(f.url).Port;
+                f.server.stop();
+                Scheduler scheduler = start();
+                try
+                {
+                    Thread.Sleep(6000);
+                    f.server.start(port);
+                    f.postMessage(Scheduler.RESOURCE_MAPPED, "R1");
+                    Assert.True(f.waitFor(s => s.messages.Count == 0 && synchronizedCount(s, 1) == 1));
+                }
+                finally
+                {
+                    scheduler.shutDown();
+                }
+            }
+        }
+
+        [Fact]
         public void ShutDownStopsTimersAndReleasesThePlugin()
         {
             MemoryAppender log = new MemoryAppender();
