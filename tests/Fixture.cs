@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -52,16 +51,19 @@ namespace solritra.legacy.troller.tests
         /// </summary>
         public void useCalendar(params string[] bookings)
         {
-            string calendarFile = Path.Combine(Path.GetDirectoryName(INIFile.configFile), "calendar.xml");
             writeCalendar(bookings);
             INIFile ini = new INIFile(INIFile.configFile);
             ini.SetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "Name", "SOLRITRAStubPlugin");
             ini.SetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "CalendarFile", calendarFile);
         }
 
+        private static string calendarFile
+        {
+            get { return Path.Combine(Path.GetDirectoryName(INIFile.configFile), "calendar.xml"); }
+        }
+
         public void writeCalendar(params string[] bookings)
         {
-            string calendarFile = Path.Combine(Path.GetDirectoryName(INIFile.configFile), "calendar.xml");
             File.WriteAllText(calendarFile, "<calendar>" + string.Concat(bookings) + "</calendar>");
         }
 
