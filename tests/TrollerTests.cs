@@ -239,5 +239,34 @@ namespace solritra.legacy.troller.tests
             }
             log4net.LogManager.ResetConfiguration();
         }
+
+        [Fact]
+        public void TheProgramRunsUntilCtrlC()
+        {
+            using (Fixture f = new Fixture())
+            {
+                Fixture.writeProfiles(Fixture.profile(1, "Room 1", true));
+                f.useCalendar(Fixture.booking("Room 1", "b1", "Review", 9, 60));
+                // The built troller and its libraries, with a config that points at this test's settings.
+                string folder = Path.Combine(Path.GetDirectoryName(INIFile.configFile), "troller");
+                Directory.CreateDirectory(folder);
+                string bin = AppDomain.CurrentDomain.BaseDirectory;
+                foreach (string file in Directory.GetFiles(bin, "*.dll").Concat(new[] { Path.Combine(bin, "solritra.legacy.troller.exe") }))
+                {
+                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+                }
+                File.WriteAllText(Path.Combine(folder, "solritra.legacy.troller.exe.config"), File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
+                Process troller = Process.Start(new ProcessStartInfo("mono", Path.Combine(folder, "solritra.legacy.troller.exe")) { UseShellExecute = false, RedirectStandardOutput = true });
+                string output = null;
+                Thread reader = new Thread(() => output = troller.StandardOutput.ReadToEnd());
+                reader.Start();
+                Assert.True(f.waitFor(s => synchronizedCount(s, 1) == 1));
+                Process.Start("kill", "-INT " + troller.Id).WaitForExit();
+                Assert.True(troller.WaitForExit(30000));
+                reader.Join();
+                Assert.Equal(0, troller.ExitCode);
+                Assert.Contains("Plugin released", output);
+            }
+        }
     }
 }
