@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
+using solritra.legacy.troller.common.rest;
 
 namespace solritra.legacy.troller.common.configuration
 {
@@ -28,18 +28,11 @@ namespace solritra.legacy.troller.common.configuration
         }
 
         /// <summary>
-        /// Same folder rule as SolritraTimeZones.SolritraTimeZoneDataFile.
+        /// Lies in the folder of SolritraTimeZones.SolritraTimeZoneDataFile.
         /// </summary>
         public static string configFile
         {
-            get
-            {
-                return System.IO.Path.Combine(
-                    System.Environment.GetFolderPath(
-                    System.Environment.SpecialFolder.CommonApplicationData),
-                    Convert.ToString(ConfigurationManager.AppSettings["configPath"]),
-                    "LegacyTroller.ini");
-            }
+            get { return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(SolritraTimeZones.SolritraTimeZoneDataFile), "LegacyTroller.ini"); }
         }
 
         public string GetValue(string section, string key)
