@@ -12,18 +12,24 @@ namespace solritra.legacy.troller.common.rest
     {
         public long id { get; set; }
 
-        /// <summary>
-        /// Same form as SolritraTimeZone.toXmlString: no xsi and xsd declarations, and a UTF-16
-        /// XML declaration from the StringWriter.
-        /// </summary>
         public string toXmlString()
+        {
+            return toXmlString(this);
+        }
+
+        /// <summary>
+        /// Adding an empty prefix mapped to an empty namespace stops the serializer from writing
+        /// the xsi and xsd declarations on the root. Because the output goes through a
+        /// StringWriter, the XML declaration names UTF-16 as the encoding.
+        /// </summary>
+        internal static string toXmlString(object dto)
         {
             var xmlns = new XmlSerializerNamespaces();
             xmlns.Add(string.Empty, string.Empty);
-            var xmlSerializer = new XmlSerializer(GetType());
+            var xmlSerializer = new XmlSerializer(dto.GetType());
             var stringBuilder = new StringBuilder();
             using (TextWriter writer = new StringWriter(stringBuilder))
-                xmlSerializer.Serialize(writer, this, xmlns);
+                xmlSerializer.Serialize(writer, dto, xmlns);
             return stringBuilder.ToString();
         }
 

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Text;
 using System.Xml.Serialization;
 
 namespace solritra.legacy.troller.common.rest
@@ -129,19 +127,11 @@ namespace solritra.legacy.troller.common.rest
         }
 
         /// <summary>
-        /// Adding an empty prefix mapped to an empty namespace stops the serializer from writing
-        /// the xsi and xsd declarations on the root. Because the output goes through a
-        /// StringWriter, the XML declaration names UTF-16 as the encoding.
+        /// The same XML form as the DTOs' (BaseDto.toXmlString).
         /// </summary>
         public string toXmlString()
         {
-            var xmlns = new XmlSerializerNamespaces();
-            xmlns.Add(string.Empty, string.Empty);
-            var xmlSerializer = new XmlSerializer(GetType());
-            var stringBuilder = new StringBuilder();
-            using (TextWriter writer = new StringWriter(stringBuilder))
-                xmlSerializer.Serialize(writer, this, xmlns);
-            return stringBuilder.ToString();
+            return BaseDto.toXmlString(this);
         }
     }
 }
