@@ -73,6 +73,8 @@ namespace solritra.legacy.troller.tests
             appt.idSCHAppointmentID = "abc";
             appt.utcStartTime = new DateTime(2026, 3, 1, 9, 0, 0);
             appt.utcEndTime = new DateTime(2026, 3, 1, 10, 30, 0);
+            appt.dtStartTime = new DateTime(2026, 3, 1, 10, 0, 0);
+            appt.dtEndTime = new DateTime(2026, 3, 1, 11, 30, 0);
             appt.txtSubject = "Weekly review";
             appt.memDetails = "Agenda";
             appt.txtOrganizerName = "Ann";
@@ -111,6 +113,8 @@ namespace solritra.legacy.troller.tests
             Assert.Equal("abc", back.idSCHAppointmentID);
             Assert.Equal(new DateTime(2026, 3, 1, 9, 0, 0), back.utcStartTime);
             Assert.Equal(new DateTime(2026, 3, 1, 10, 30, 0), back.utcEndTime);
+            Assert.Equal(new DateTime(2026, 3, 1, 10, 0, 0), back.dtStartTime);
+            Assert.Equal(new DateTime(2026, 3, 1, 11, 30, 0), back.dtEndTime);
             Assert.Equal(90, back.nDuration);
             Assert.Equal("Weekly review", back.txtSubject);
             Assert.Equal("Ann", back.txtOrganizerName);
@@ -119,6 +123,53 @@ namespace solritra.legacy.troller.tests
             Assert.Equal("aux two", back.txtSCHAuxillary2);
             Assert.Equal(3, back.nSCHAuxillary3);
             Assert.Equal("memo", back.memSCHAuxillary2);
+        }
+
+        [Fact]
+        public void AppointmentCopiesKeepEveryField()
+        {
+            SOLRITRAAppointment appt = appointment();
+            appt.bDisabled = true;
+            appt.idApptType = SOLRITRAApptType.MacroEvent;
+            appt.idUserID = 5;
+            appt.idMacroID = 6;
+            appt.txtOrganizerUsername = "ann";
+            SOLRITRAAppointment copied = new SOLRITRAAppointment();
+            copied.CopyDataFrom(appt);
+            foreach (SOLRITRAAppointment copy in new[] { appt.Clone(), copied })
+            {
+                Assert.Equal("Weekly review", copy.txtSubject);
+                Assert.True(copy.bDisabled);
+                Assert.Equal(SOLRITRAApptType.MacroEvent, copy.idApptType);
+                Assert.Equal(5, copy.idUserID);
+                Assert.Equal(6, copy.idMacroID);
+                Assert.Equal("ann", copy.txtOrganizerUsername);
+            }
+        }
+
+        [Fact]
+        public void RestRequestsNameTheServersHost()
+        {
+            string url = null;
+            string request = Fixture.exchange(u => { url = u; SOLRITRARestClient client = new SOLRITRARestClient(); client.Initialize(u, "troller", "", "T1", "1500"); client.getServerInfo(); }, "");
+            Assert.Contains("Host: " + new Uri(url).Authority + "\r\n", request);
+        }
+
+        public class Counter
+        {
+            public bool Next(ref int value)
+            {
+                value++;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void LateBindingReturnsTheReferenceArgument()
+        {
+            object value = 1;
+            Assert.True(new CLateBinding(new Counter()).GetBooleanMethodByReference("Next", ref value));
+            Assert.Equal(2, value);
         }
 
         [Fact]

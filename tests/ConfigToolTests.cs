@@ -111,6 +111,8 @@ namespace solritra.legacy.troller.tests
                 Assert.StartsWith("Connected to SOLRITRA", click(form, "Test"));
                 find<TextBox>(form, "password").Text = "wrong";
                 Assert.Equal("The connection test failed.", click(form, "Test"));
+                find<TextBox>(form, "password").Text = "secret";
+                Assert.Equal("Saved; troller T1 is recorded on the server.", click(form, "Save"));
             }
         }
 
@@ -162,6 +164,15 @@ namespace solritra.legacy.troller.tests
                 WebService.OnReceiveDataEventArgs error = receive(new WebService("http://127.0.0.1:1", "troller", "secret"), "api/v2/server/").Single();
                 Assert.Equal(System.Net.HttpStatusCode.InternalServerError, error.StatusCode);
                 Assert.False(error.Done);
+
+                string request = Fixture.exchange(u =>
+                {
+                    WebService poster = new WebService(u, "troller", "secret") { Method = WebMethods.POST };
+                    poster.createRequest("api/v2/trollers/T1/messages");
+                    poster.sendRequest("<m>Café</m>", 64);
+                }, "ok");
+                Assert.Contains("Content-Length: 12\r\n", request);
+                Assert.EndsWith("\r\n<m>Café</m>", request);
             }
         }
 

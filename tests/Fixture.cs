@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security;
+using System.Text;
 using System.Threading;
 using solritra.legacy.troller.common.configuration;
 using solritra.legacy.troller.common.misc;
@@ -122,6 +123,35 @@ namespace solritra.legacy.troller.tests
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// Runs send with the URL of a loopback listener that answers one request with 200 and
+        /// the answer, and gives back that request's head and body as text.
+        /// </summary>
+        public static string exchange(Action<string> send, string answer)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() => send("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port)) { IsBackground = true }.Start();
+            StringBuilder request = new StringBuilder();
+            using (TcpClient client = listener.AcceptTcpClient())
+            {
+                NetworkStream stream = client.GetStream();
+                int length = 0;
+                for (string line = SolritraServer.readLine(stream); line != ""; line = SolritraServer.readLine(stream))
+                {
+                    request.Append(line + "\r\n");
+                    if (line.StartsWith("Content-Length: ")) length = int.Parse(line.Substring(16));
+                }
+                byte[] body = new byte[length];
+                for (int read = 0, n = 1; read < length && n > 0; read += n) n = stream.Read(body, read, length - read);
+                request.Append(Encoding.UTF8.GetString(body));
+                byte[] reply = Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(answer) + "\r\nConnection: close\r\n\r\n" + answer);
+                stream.Write(reply, 0, reply.Length);
+            }
+            listener.Stop();
+            return request.ToString();
         }
 
         public void Dispose()

@@ -135,8 +135,13 @@ namespace solritra.legacy.troller.tests
                 {
                     Assert.Equal("Room 1 is booked", f.server.emails.Single().textMessage);
                 }
+                f.server.stop();
+                Assert.Equal(-1, host.AppointmentCount(1, now));
                 host.endTrollingProcess();
-                host.releasePlugin();
+                // cleanup releases the plugin; the processor then runs again with another.
+                processor.cleanup();
+                processor.initialize(bind(room), new resourceProfiles { room }, DateTime.UtcNow.AddDays(-90), false);
+                processor.cleanup();
             }
         }
 
@@ -157,6 +162,8 @@ namespace solritra.legacy.troller.tests
                 Assert.Equal("Subject a", appt.txtSubject);
                 Assert.Equal(tomorrow, appt.utcStartTime);
                 Assert.Equal("Bob;Cy;", appt.memAttending);
+                Assert.Equal(1, manager.GetAppointments(tomorrow.AddHours(-1), tomorrow.AddDays(1), 1));
+                Assert.Equal(2, manager.GetAppointments(tomorrow.AddDays(2), tomorrow.AddDays(4), 1, true, true));
             }
         }
 

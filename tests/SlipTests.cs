@@ -38,6 +38,12 @@ namespace solritra.legacy.troller.tests
             Assert.Equal("Central European Standard Time", zone.StandardName);
             Assert.Equal("Central European Summer Time", zone.DaylightName);
             Assert.True(zone.SupportsDLS);
+            Assert.Equal("Central European Standard Time", new TZList().CurrentTimezone.StandardName);
+
+            SolritraTimeZone berlin = SolritraTimeZones.readTimeZones()[0];
+            SolritraTimeZone utc = new SolritraTimeZone { id = "UTC" };
+            Assert.Equal(-Math.Sign(berlin.CompareTo(utc)), Math.Sign(utc.CompareTo(berlin)));
+            Assert.NotEqual(0, berlin.CompareTo(utc));
         }
 
         [Fact]

@@ -38,6 +38,7 @@ namespace solritra.legacy.troller.tests
             {
                 Fixture.writeProfiles(Fixture.profile(1, "Room 1", true));
                 f.useCalendar(Fixture.booking("Room 1", "b1", "Review", 9, 60), Fixture.booking("Room 1", "b2", "Planning", 11, 30));
+                new INIFile(INIFile.configFile).SetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "SOLRITRATrollerDelayMinutes", "soon");
                 DateTime before = DateTime.UtcNow;
                 Scheduler scheduler = start();
                 try
@@ -49,6 +50,7 @@ namespace solritra.legacy.troller.tests
                         Assert.Equal(new[] { "Planning", "Review" }, f.server.bookings.Values.Select(b => b.Value.eventDto.subject).OrderBy(x => x));
                     }
                     Assert.NotNull(SolritraTimeZones.readTimeZones().findTimeZoneById("UTC"));
+                    Assert.Equal("15", new INIFile(INIFile.configFile).GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "SOLRITRATrollerDelayMinutes"));
                 }
                 finally
                 {
@@ -60,6 +62,8 @@ namespace solritra.legacy.troller.tests
         [Fact]
         public void NextCycleSendsChangesAndDeletes()
         {
+            MemoryAppender log = new MemoryAppender();
+            log4net.Config.BasicConfigurator.Configure(log);
             using (Fixture f = new Fixture())
             {
                 Fixture.writeProfiles(Fixture.profile(1, "Room 1", true));
@@ -71,6 +75,8 @@ namespace solritra.legacy.troller.tests
                     f.writeCalendar(Fixture.booking("Room 1", "b1", "Review moved", 10, 60));
                     scheduler.PerformProcessingCycle();
                     Assert.True(f.waitFor(s => synchronizedCount(s, 1) == 2));
+                    // The cycle timer restarts after the forced cycle as after the first.
+                    Assert.True(f.waitFor(s => log.GetEvents().Count(e => e.RenderedMessage == "startMainTimer") >= 2));
                     lock (f.server)
                     {
                         BookingDto moved = f.server.bookings[Hash.GetHash("1-b1", Hash.HashType.SHA256)].Value;
@@ -85,6 +91,7 @@ namespace solritra.legacy.troller.tests
                     scheduler.shutDown();
                 }
             }
+            log4net.LogManager.ResetConfiguration();
         }
 
         [Fact]
@@ -195,6 +202,8 @@ namespace solritra.legacy.troller.tests
         [Fact]
         public void HeartbeatReconnectsWhenTheServerIsBack()
         {
+            MemoryAppender log = new MemoryAppender();
+            log4net.Config.BasicConfigurator.Configure(log);
             using (Fixture f = new Fixture())
             {
                 Fixture.writeProfiles(Fixture.profile(1, "Room 1", false));
@@ -204,6 +213,10 @@ namespace solritra.legacy.troller.tests
                 Scheduler scheduler = start();
                 try
                 {
+                    // A forced cycle that can't start leaves the cycle timer in the scheduler's hands.
+                    scheduler.PerformProcessingCycle();
+                    scheduler.stopMainTimer();
+                    Assert.Contains(log.GetEvents(), e => e.RenderedMessage == "stopMainTimer");
                     Thread.Sleep(6000);
                     f.server.start(port);
                     f.postMessage(Scheduler.RESOURCE_MAPPED, "R1");
@@ -214,6 +227,7 @@ namespace solritra.legacy.troller.tests
                     scheduler.shutDown();
                 }
             }
+            log4net.LogManager.ResetConfiguration();
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Text;
 using System.Threading;
 
 namespace solritra.legacy.troller.config
@@ -333,14 +334,13 @@ namespace solritra.legacy.troller.config
             {
                 if (request != null)
                 {
-                    // Only PUT sets type and length; POST relies on the framework's defaults.
-                    if (httpMethod == WebMethods.PUT)
+                    // PUT and POST set type and length, which an unbuffered stream needs first.
+                    if (httpMethod == WebMethods.PUT || httpMethod == WebMethods.POST)
                     {
                         request.AllowWriteStreamBuffering = false;
                         request.ContentType = "text/xml;charset=UTF-8";
-                        // The length counts chars, so it equals bytes only when data is
-                        // single-byte text.
-                        request.ContentLength = (long)data.Length;
+                        // The length counts the UTF-8 bytes that the StreamWriter below writes.
+                        request.ContentLength = (long)Encoding.UTF8.GetByteCount(data);
                     }
                     //Send request.
                     tw = new StreamWriter(request.GetRequestStream());
@@ -383,9 +383,8 @@ namespace solritra.legacy.troller.config
                 {
                     request.AllowWriteStreamBuffering = false;
                     request.ContentType = "text/xml";
-                    // Length is taken in chars, which matches the sent bytes only for single-byte
-                    // content.
-                    request.ContentLength = (long)sw.ToString().Length;
+                    // The length counts the UTF-8 bytes that the StreamWriter below writes.
+                    request.ContentLength = (long)Encoding.UTF8.GetByteCount(sw.ToString());
                     //Send request.  
 
                     tw = new StreamWriter(request.GetRequestStream());
@@ -533,6 +532,11 @@ namespace solritra.legacy.troller.config
                     OnReceiveDataEvent(this, evt);
                 }
 
+                // An HTTP error status comes with a response that holds the connection.
+                if (e is WebException && ((WebException)e).Response != null)
+                {
+                    ((WebException)e).Response.Close();
+                }
                 if (response != null)
                 {
                     response.Close();

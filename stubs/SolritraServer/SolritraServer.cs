@@ -146,7 +146,7 @@ namespace solritra.stubs
             }
         }
 
-        private static string readLine(Stream stream)
+        public static string readLine(Stream stream)
         {
             StringBuilder line = new StringBuilder();
             for (int b = stream.ReadByte(); b >= 0 && b != '\n'; b = stream.ReadByte())

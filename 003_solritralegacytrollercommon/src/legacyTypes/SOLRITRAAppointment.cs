@@ -621,6 +621,11 @@ namespace solritra.legacy.troller.common.legacyTypes
             _idSCHAppointmentID = SOLRITRAOrigAppt._idSCHAppointmentID;
             _idParentAppointmentID = SOLRITRAOrigAppt._idParentAppointmentID;
             _idRoomID = SOLRITRAOrigAppt._idRoomID;
+            _idMacroID = SOLRITRAOrigAppt._idMacroID;
+            _txtOrganizerUsername = SOLRITRAOrigAppt._txtOrganizerUsername;
+            _idUserID = SOLRITRAOrigAppt._idUserID;
+            _idApptType = SOLRITRAOrigAppt._idApptType;
+            _bDisabled = SOLRITRAOrigAppt._bDisabled;
             _dtStartTime = SOLRITRAOrigAppt._dtStartTime;
             _dtEndTime = SOLRITRAOrigAppt._dtEndTime;
             _utcStartTime = SOLRITRAOrigAppt._utcStartTime;
@@ -697,6 +702,11 @@ namespace solritra.legacy.troller.common.legacyTypes
             NewAppt._idSCHAppointmentID = this._idSCHAppointmentID;
             NewAppt._idParentAppointmentID = this._idParentAppointmentID;
             NewAppt._idRoomID = this._idRoomID;
+            NewAppt._idMacroID = this._idMacroID;
+            NewAppt._txtOrganizerUsername = this._txtOrganizerUsername;
+            NewAppt._idUserID = this._idUserID;
+            NewAppt._idApptType = this._idApptType;
+            NewAppt._bDisabled = this._bDisabled;
             NewAppt._dtStartTime = this._dtStartTime;
             NewAppt._dtEndTime = this._dtEndTime;
             NewAppt._utcStartTime = this._utcStartTime;

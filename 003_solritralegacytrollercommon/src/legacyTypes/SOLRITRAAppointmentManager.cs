@@ -20,8 +20,8 @@ namespace solritra.legacy.troller.common.legacyTypes
     public class SOLRITRAAppointmentManager
     {
         /// <summary>
-        /// Holds every appointment fetched so far; nothing shown clears it, so repeated
-        /// GetAppointments calls on one instance keep adding to it.
+        /// Holds the appointments fetched; GetAppointments clears it first unless asked to retain
+        /// the existing appointments.
         /// </summary>
         private List<solritra.legacy.troller.common.legacyTypes.SOLRITRAAppointment> appointmentCollection = new List<solritra.legacy.troller.common.legacyTypes.SOLRITRAAppointment>();
         /// <summary>
@@ -41,8 +41,8 @@ namespace solritra.legacy.troller.common.legacyTypes
         }
 
         /// <summary>
-        /// Number of appointments currently held, including those from earlier fetches on this
-        /// instance.
+        /// Number of appointments currently held, including those of earlier fetches that were
+        /// retained.
         /// </summary>
         public int Count()
         {
@@ -116,13 +116,18 @@ namespace solritra.legacy.troller.common.legacyTypes
         /// <summary>
         /// Returns the total count held after the fetch, 0 when the service returns no bookings
         /// object, or -1 on any exception. Only startDateTime, endDateTime and locationId reach the
-        /// request; the other arguments are accepted for call compatibility.
+        /// request; retainExistingAppointments keeps the earlier fetches, and the other arguments
+        /// are accepted for call compatibility.
         /// </summary>
         public int GetAppointments(DateTime startDateTime, DateTime endDateTime, long locationId, bool fixAllDayTimes, bool retainExistingAppointments, long excludeApptId, SOLRITRAApptType apptType, bool includeDisabled, long macroId, bool notify)
         {
             try
             {
                 this.InitializeRestClient();
+                if (!retainExistingAppointments)
+                {
+                    this.appointmentCollection.Clear();
+                }
                 // The profile file is read on every call and its result is not used further, yet a
                 // missing or unreadable file throws here and makes the call return -1.
                 solritra.legacy.troller.common.configuration.resourceProfiles profiles = solritra.legacy.troller.common.misc.XMLFileSerializer.DeserializeFromXML<solritra.legacy.troller.common.configuration.resourceProfiles>(solritra.legacy.troller.common.configuration.resourceProfiles.resourceProfileDataFile);
@@ -132,8 +137,8 @@ namespace solritra.legacy.troller.common.legacyTypes
                     startDateTime,
                     endDateTime);
 
-                // A null reply is logged and returns 0 even if earlier calls left appointments in
-                // the collection.
+                // A null reply is logged and returns 0 even if retained appointments are in the
+                // collection.
                 if (resourceProfileBookings == null)
                 {
                     log.Warn("No bookings found for locationId: " + locationId.ToString());

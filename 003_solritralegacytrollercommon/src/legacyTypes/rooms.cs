@@ -304,6 +304,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         private List<TZData> zones = new List<TZData>();
         #endregion
 
+        /// <summary>
+        /// Holds the zones of the time zone file, in its order.
+        /// </summary>
+        public TZList()
+        {
+            foreach (solritra.legacy.troller.common.rest.SolritraTimeZone tz in solritra.legacy.troller.common.rest.SolritraTimeZones.readTimeZones())
+            {
+                zones.Add(new TZData { DaylightName = tz.dstLongName, StandardName = tz.longName, SupportsDLS = tz.usesDST, DLSEnabled = tz.inDST });
+            }
+        }
+
         public solritra.legacy.troller.common.rest.SolritraTimeZone getSolritraTimeZone(int tzId)
         {
             solritra.legacy.troller.common.rest.SolritraTimeZone localTimeZone = new solritra.legacy.troller.common.rest.SolritraTimeZone();

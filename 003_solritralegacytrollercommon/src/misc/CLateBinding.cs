@@ -189,8 +189,10 @@ namespace solritra.legacy.troller.common.misc
 
         public bool GetBooleanMethodByReference(string name, ref object argument)
         {
-            try { return bool.Parse(GetMethod(name, argument).ToString()); }
+            object[] arguments = { argument };
+            try { return bool.Parse(GetMethod(name, arguments).ToString()); }
             catch { return false; }
+            finally { argument = arguments[0]; }
         }
 
         public int GetIntegerMethod(string name)

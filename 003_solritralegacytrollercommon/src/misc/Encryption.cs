@@ -179,8 +179,13 @@ namespace solritra.legacy.troller.common.misc
             // plaintext is never longer than ciphertext.
             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
-            // Start decrpyting.
-            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            // Start decrpyting. Read may return less than all, so it is called until the end.
+            int decryptedByteCount = 0;
+            int read;
+            while ((read = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+            {
+                decryptedByteCount += read;
+            }
 
             // Close both streams.
             memoryStream.Close();

@@ -57,7 +57,11 @@ namespace solritra.legacy.troller.common.misc
             byte[] bytesToHash = Encoding.UTF8.GetBytes(text);
 
             // compute hast from the bytes of text
-            byte[] hashResultBytes = hasher.ComputeHash(bytesToHash);
+            byte[] hashResultBytes;
+            using (hasher)
+            {
+                hashResultBytes = hasher.ComputeHash(bytesToHash);
+            }
 
             // string builder which will have the result hash string
             string hashResultString = string.Empty;

@@ -27,8 +27,12 @@ namespace solritra.legacy.troller.common.misc
         public static Int64 ConvertDateTimeToJavaMillis(DateTime dateTime)
         {
             DateTime startDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            // DateTime.Kind is ignored and the ticks are taken as UTC. Integer division truncates
-            // sub-millisecond ticks toward zero.
+            // A local time is turned into UTC first; other ticks are taken as UTC. Integer division
+            // truncates sub-millisecond ticks toward zero.
+            if (dateTime.Kind == DateTimeKind.Local)
+            {
+                dateTime = dateTime.ToUniversalTime();
+            }
             long javaMS = (dateTime.Ticks - startDate.Ticks) / TimeSpan.TicksPerMillisecond;
             return javaMS;
         }

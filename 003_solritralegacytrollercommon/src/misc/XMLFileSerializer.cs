@@ -15,15 +15,16 @@ namespace solritra.legacy.troller.common.misc
 			   var ns = new XmlSerializerNamespaces();
 			   ns.Add(string.Empty, string.Empty);
 			   XmlSerializer serializer = new XmlSerializer(t.GetType());
-			   // The writer is closed only on success; if Serialize throws, the file handle stays
-			   // open until it is finalized.
-			   TextWriter textWriter = new StreamWriter(filename);
-			   serializer.Serialize(textWriter, t, ns);
-			   textWriter.Close();
+			   using (TextWriter textWriter = new StreamWriter(filename))
+			   {
+			      serializer.Serialize(textWriter, t, ns);
+			   }
 			}
 			catch (Exception ex)
 			{
 				Console.WriteLine("Error saving XML to " + filename + ": " + ex.ToString());
+				// The caller learns that the file was not saved.
+				throw;
 			}
 		}
 
@@ -35,9 +36,10 @@ namespace solritra.legacy.troller.common.misc
 				if (File.Exists(filename))
 				{
 					XmlSerializer deserializer = new XmlSerializer(typeof(T));
-					TextReader textReader = new StreamReader(filename);
-					t = (T)deserializer.Deserialize(textReader);
-					textReader.Close();
+					using (TextReader textReader = new StreamReader(filename))
+					{
+						t = (T)deserializer.Deserialize(textReader);
+					}
 				}
 
 			}

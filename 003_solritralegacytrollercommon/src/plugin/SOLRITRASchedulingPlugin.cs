@@ -447,7 +447,7 @@ namespace solritra.legacy.troller.common.plugin
                     return;
                 }
                 // The cast needs the concrete SOLRITRAAppointment type. Any other implementation
-                // throws, and the exception is caught below and logged only at Debug.
+                // throws, and the exception is caught below and logged as an error.
                 solritra.legacy.troller.common.legacyTypes.SOLRITRAAppointment appt = (solritra.legacy.troller.common.legacyTypes.SOLRITRAAppointment)iAppt;
                 log.Debug("   AddAppointment in Troller: " + appt.idRoomID + "-" + appt.idSCHAppointmentID);
                 BookingDto dto = new BookingDto(appt, getAttendeeSeparator(),Name);
@@ -460,7 +460,7 @@ namespace solritra.legacy.troller.common.plugin
             }
             catch(Exception e)
             {
-                log.Debug("Exception in AddAppointment" + e.Message);
+                log.Error("Exception in AddAppointment" + e.Message);
             }
         }
 
@@ -489,7 +489,7 @@ namespace solritra.legacy.troller.common.plugin
             }
             catch (Exception e)
             {
-                log.Debug("Exception in ModifyAppointment" + e.Message);
+                log.Error("Exception in ModifyAppointment" + e.Message);
             }
             
         }
@@ -1101,8 +1101,8 @@ namespace solritra.legacy.troller.common.plugin
 
         public bool unregister()
         {
-            // If the plugin call throws, retVal keeps its starting value of true.
-            bool retVal = true;
+            // With no plugin bound the call throws, and retVal keeps its starting value of false.
+            bool retVal = false;
             try
             {
                 retVal = boundPlugin.GetBooleanMethod("Unregister");

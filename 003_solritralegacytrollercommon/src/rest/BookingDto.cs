@@ -272,6 +272,8 @@ namespace solritra.legacy.troller.common.rest
             bookingAuxiliary.auxMemo3 = appt.memSCHAuxillary3;
             bookingAuxiliary.lastTrollMillis = TimeConversions.ConvertDateTimeToJavaMillis(appt.utcLastTroll);
             bookingAuxiliary.lastModifiedMillis = TimeConversions.ConvertDateTimeToJavaMillis(appt.utcModified);
+            bookingAuxiliary.localStartDateTimeMillis = TimeConversions.ConvertDateTimeToJavaMillis(appt.dtStartTime);
+            bookingAuxiliary.localEndDateTimeMillis = TimeConversions.ConvertDateTimeToJavaMillis(appt.dtEndTime);
             // Sets the same value as the recurrence branch above.
             singleEvent = !appt.bRecurring;
         }
@@ -313,7 +315,10 @@ namespace solritra.legacy.troller.common.rest
             string ret = text;
             if (!string.IsNullOrEmpty(ret))
             {
-                ret = new string(ret.Where(ch => XmlConvert.IsXmlChar(ch)).ToArray());
+                // A character outside the basic plane is a pair of surrogates, kept together.
+                ret = new string(ret.Where((ch, i) => XmlConvert.IsXmlChar(ch)
+                    || (i + 1 < text.Length && XmlConvert.IsXmlSurrogatePair(text[i + 1], ch))
+                    || (i > 0 && XmlConvert.IsXmlSurrogatePair(ch, text[i - 1]))).ToArray());
             }
 
             return ret;

@@ -12,11 +12,9 @@ namespace solritra.legacy.troller.common.rest
         public class SOLRITRADigestAuthentication : IAuthenticator
         {
                 /// <summary>
-                /// Static, so the cache is shared by every instance; credentials first stored for a
-                /// host are reused even by an instance made with another user, until a clearCache
-                /// construction.
+                /// One cache an instance, so each authenticator sends its own user's credentials.
                 /// </summary>
-                private static CredentialCache credentialCache = new CredentialCache();
+                private CredentialCache credentialCache = new CredentialCache();
                 private string _user;
                 private string _password;
                 
@@ -25,7 +23,7 @@ namespace solritra.legacy.troller.common.rest
                         _user = username;
                         _password = password;
 
-                        // Replaces the shared cache for every instance, not just this one.
+                        // Starts this instance with an empty cache.
                         if(clearCache)
                         {
                                 credentialCache = null;

@@ -113,9 +113,6 @@ namespace solritra.legacy.troller.common.rest
         private RestRequest newRequest(string uri, Method method)
         {
             RestRequest request = new RestRequest(uri, method);
-            // Sends the machine name as the host header, the same value getHostName() puts into
-            // the troller DTOs.
-            request.AddHeader("host", getHostName());
             request.AddHeader("Accept", "application/xml");
             request.AddHeader("Content-Type", "application/xml");
             // XML body format must be set before AddBody is called, or the body would not be
@@ -713,8 +710,7 @@ namespace solritra.legacy.troller.common.rest
             if (request == null)
             {
                 log.Error("Failed to create RestRequest for getBookingCountForResourceProfile resourceProfileId=" + resourceProfileId.ToString());
-                // -1 is returned only when the request cannot be built. A missing response body
-                // gives 0.
+                // -1 is returned when the request cannot be built or no count comes back.
                 return -1;
             }
 
@@ -733,7 +729,7 @@ namespace solritra.legacy.troller.common.rest
 
             if (response.Data == null)
             {
-                return 0;
+                return -1;
             }
 
             return response.Data.count;

@@ -106,24 +106,25 @@ namespace solritra.legacy.troller.common.rest
 
         /// <summary>
         /// Only id, shortName, dstShortName, dstLongName, offset, rawOffset and inDST affect the
-        /// result. displayName, longName, utcName, localId and usesDST are ignored. The result is 0
-        /// only when every compared field matches.
+        /// result, in that order: the first field that differs orders the two. displayName,
+        /// longName, utcName, localId and usesDST are ignored. The result is 0 only when every
+        /// compared field matches.
         /// </summary>
         public int CompareTo(SolritraTimeZone other)
         {
             if (id.CompareTo(other.id) != 0)
-                return -1;
+                return id.CompareTo(other.id);
             if (shortName.CompareTo(other.shortName) != 0)
-                return -1;
+                return shortName.CompareTo(other.shortName);
             if (dstShortName.CompareTo(other.dstShortName) != 0)
-                return -1;
+                return dstShortName.CompareTo(other.dstShortName);
             if (dstLongName.CompareTo(other.dstLongName) != 0)
-                return -1;
+                return dstLongName.CompareTo(other.dstLongName);
             if (offset != other.offset)
-                return -1;
+                return offset.CompareTo(other.offset);
             if (rawOffset != other.rawOffset)
-                return -1;
-            return inDST != other.inDST ? -1 : 0;
+                return rawOffset.CompareTo(other.rawOffset);
+            return inDST.CompareTo(other.inDST);
         }
 
         /// <summary>

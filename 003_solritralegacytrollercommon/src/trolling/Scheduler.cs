@@ -63,6 +63,11 @@ namespace solritra.legacy.troller.common.trolling
         private bool requiresOneWorker;
         private SchedulerProcessor adhocWorker;
         private System.Threading.Thread adhocWorkerThread;
+        /// <summary>
+        /// Guards adhocWorker and adhocWorkerThread, which the heartbeat, the ad-hoc worker's
+        /// completion and shutDown all change.
+        /// </summary>
+        private readonly object adhocLock = new object();
         private ServerInfo solritraServerInfo;
         private bool _cycleInProgress;
         private long initialMem;
@@ -104,6 +109,8 @@ namespace solritra.legacy.troller.common.trolling
 
         public void shutDown()
         {
+            // A forced cycle would keep stopMainTimer from stopping the timer.
+            this._forcedProcess = false;
             stopMainTimer();
             stopHeartbeatTimer();
 
@@ -124,6 +131,20 @@ namespace solritra.legacy.troller.common.trolling
                 mainWorkerThread.Abort();
             }
             mainWorkerThread = null;
+            lock (adhocLock)
+            {
+                if (adhocWorker != null)
+                {
+                    adhocWorker.abort = true;
+                    if (adhocWorkerThread != null)
+                    {
+                        adhocWorkerThread.Abort();
+                    }
+                    adhocWorker.cleanup();
+                }
+                adhocWorker = null;
+                adhocWorkerThread = null;
+            }
         }
 
         public bool initialize(String pluginName)
@@ -173,9 +194,8 @@ namespace solritra.legacy.troller.common.trolling
             else if (cycleDelay != null && pluginCycleDelay == null)
             {
                 iniFile.deleteKeyValue(INIFile.CONFIGURATION_SECTION, "SOLRITRATrollerDelayMinutes");
-                // Int32.Parse throws on a non-numeric value and initialize fails with it. The
-                // later TryParse never gets a chance to fall back.
-                tempCycleDelay = Int32.Parse(cycleDelay);
+                // A non-numeric value gives 0, which the range check turns into 15.
+                Int32.TryParse(cycleDelay, out tempCycleDelay);
                 // Accepted range is 5..30 minutes inclusive; anything outside becomes 15.
                 if ((tempCycleDelay < 5) || (30 < tempCycleDelay))
                 {
@@ -189,7 +209,7 @@ namespace solritra.legacy.troller.common.trolling
             }
             else if (cycleDelay == null && pluginCycleDelay != null)
             {
-                tempCycleDelay = Int32.Parse(pluginCycleDelay);
+                Int32.TryParse(pluginCycleDelay, out tempCycleDelay);
                 if ((tempCycleDelay < 5) || (30 < tempCycleDelay))
                 {
                     theCycleDelay = 15.ToString();
@@ -203,7 +223,7 @@ namespace solritra.legacy.troller.common.trolling
             else
             {
                 iniFile.deleteKeyValue(INIFile.CONFIGURATION_SECTION, "SOLRITRATrollerDelayMinutes");
-                tempCycleDelay = Int32.Parse(pluginCycleDelay);
+                Int32.TryParse(pluginCycleDelay, out tempCycleDelay);
                 if ((tempCycleDelay < 5) || (30 < tempCycleDelay))
                 {
                     theCycleDelay = 15.ToString();
@@ -577,6 +597,15 @@ namespace solritra.legacy.troller.common.trolling
             {
                 cycleMutex.WaitOne();
 
+                // Requests queued after the worker's last read, such as a newly mapped profile,
+                // run in a new thread of the same worker instead of being dropped with it.
+                if (this.mainWorker != null && this.mainWorker.requestCount > 0 && !this.mainWorker.abort)
+                {
+                    this.mainWorkerThread = null;
+                    this.startProcessingThread();
+                    return;
+                }
+
                 if (!this.requiresOneWorker)
                 {
                     this.mainWorker.cycleComplete -= new SchedulerProcessor.ProcessingFinished(this.mainProcessorComplete);
@@ -612,11 +641,10 @@ namespace solritra.legacy.troller.common.trolling
             }
             finally
             {
-                // The timer restart comes before _forcedProcess is cleared. After a forced cycle,
-                // startMainTimer is still suppressed here.
+                // _forcedProcess is cleared first, so the timer restarts after a forced cycle too.
+                this._forcedProcess = false;
                 startMainTimer();
                 log.Debug("-----------------------------------------");
-                this._forcedProcess = false;
                 cycleMutex.ReleaseMutex();
             }
         }
@@ -691,7 +719,7 @@ namespace solritra.legacy.troller.common.trolling
         private void solritraHeartbeatElapsed(System.Object source, System.Timers.ElapsedEventArgs e)
         {
             // The timer is stopped while the handler runs, so ticks cannot overlap during slow
-            // REST calls. It is restarted at the end even after an exception.
+            // REST calls. It is restarted at the end even after an exception, unless shutDown ran.
             solritraHeartbeatTimer.Stop();
 
             try
@@ -741,7 +769,11 @@ namespace solritra.legacy.troller.common.trolling
                 }
             }
 
-            solritraHeartbeatTimer.Start();
+            // After shutDown has released the plugin the heartbeat stays stopped.
+            if (this._activePlugin != null)
+            {
+                solritraHeartbeatTimer.Start();
+            }
         }
 
         private int ProcessMessages(bool initialMessageProcess)
@@ -832,15 +864,25 @@ namespace solritra.legacy.troller.common.trolling
                                 deleteMessagesList = deleteMessagesList + troll.id.ToString() + ",";
                                 if (command == Scheduler.RESOURCE_MAPPED && !initialMessageProcess)
                                 {
-                                    if (mainWorker == null)
+                                    // The worker's completion changes mainWorker and
+                                    // mainWorkerThread under the same mutex.
+                                    cycleMutex.WaitOne();
+                                    try
                                     {
-                                        this.createMainWorker();
+                                        if (mainWorker == null)
+                                        {
+                                            this.createMainWorker();
+                                        }
+                                        request = new SchedulerRequest(theProfile, SchedulerOperation.MainTroll);
+                                        // A newly mapped profile goes to the head of the queue so it
+                                        // is processed before the queued bulk work.
+                                        this.mainWorker.addRequest(request, true);
+                                        this.startProcessingThread();
                                     }
-                                    request = new SchedulerRequest(theProfile, SchedulerOperation.MainTroll);
-                                    // A newly mapped profile goes to the head of the queue so it
-                                    // is processed before the queued bulk work.
-                                    this.mainWorker.addRequest(request, true);
-                                    this.startProcessingThread();
+                                    finally
+                                    {
+                                        cycleMutex.ReleaseMutex();
+                                    }
                                 }
                             }
                         }
@@ -894,40 +936,43 @@ namespace solritra.legacy.troller.common.trolling
                 {
                     if (!this.requiresOneWorker)
                     {
-                        if (this.adhocWorker == null)
+                        lock (adhocLock)
                         {
-                            this.adhocWorker = new SchedulerProcessor(this);
-                            bool smtpEnabled = false;
-                            if (solritraServerInfo != null)
+                            if (this.adhocWorker == null)
                             {
-                                smtpEnabled = solritraServerInfo.smtpEnabled;
-                            }
+                                this.adhocWorker = new SchedulerProcessor(this);
+                                bool smtpEnabled = false;
+                                if (solritraServerInfo != null)
+                                {
+                                    smtpEnabled = solritraServerInfo.smtpEnabled;
+                                }
 
-                            this.adhocWorker.initialize(this.pluginName, this._profiles, this.expiryDate, smtpEnabled);
-                            this.adhocWorker.cycleComplete += new SchedulerProcessor.ProcessingFinished(this.adhocProcessComplete);
-                            this.adhocWorker.adhocRequestComplete += new SchedulerProcessor.AdhocRequestFinished(this.adhocRequestComplete);
-                            // Requests are queued before the thread starts, so processAddExtendEnd
-                            // sees them on its first read of the list.
-                            while (pluginQueue.Count > 0)
-                            {
-                                this.adhocWorker.addRequest((SchedulerRequest)pluginQueue.Dequeue(), true);
-                            }
+                                this.adhocWorker.initialize(this.pluginName, this._profiles, this.expiryDate, smtpEnabled);
+                                this.adhocWorker.cycleComplete += new SchedulerProcessor.ProcessingFinished(this.adhocProcessComplete);
+                                this.adhocWorker.adhocRequestComplete += new SchedulerProcessor.AdhocRequestFinished(this.adhocRequestComplete);
+                                // Requests are queued before the thread starts, so processAddExtendEnd
+                                // sees them on its first read of the list.
+                                while (pluginQueue.Count > 0)
+                                {
+                                    this.adhocWorker.addRequest((SchedulerRequest)pluginQueue.Dequeue(), true);
+                                }
 
-                            this.adhocWorkerThread = new System.Threading.Thread(
-                                new System.Threading.ThreadStart(this.adhocWorker.processAddExtendEnd));
+                                this.adhocWorkerThread = new System.Threading.Thread(
+                                    new System.Threading.ThreadStart(this.adhocWorker.processAddExtendEnd));
                             
-                            this.adhocWorkerThread.Name = threadName("AP");
-                            this.adhocWorkerThread.Start();
-                            log.Debug("Adhoc request processing: " + solritraApplicationTime);
-                        }
-                        else
-                        {
-                            /* adhoc queue is already started, just add the requests
-                            * to the running worker */
-                            log.Debug("Adhoc worker " + this.adhocWorkerThread.Name + " in progress. No need to start again. " + solritraApplicationTime);
-                            while (pluginQueue.Count > 0)
+                                this.adhocWorkerThread.Name = threadName("AP");
+                                this.adhocWorkerThread.Start();
+                                log.Debug("Adhoc request processing: " + solritraApplicationTime);
+                            }
+                            else
                             {
-                                this.adhocWorker.addRequest((SchedulerRequest)pluginQueue.Dequeue(), true);
+                                /* adhoc queue is already started, just add the requests
+                                * to the running worker */
+                                log.Debug("Adhoc worker " + this.adhocWorkerThread.Name + " in progress. No need to start again. " + solritraApplicationTime);
+                                while (pluginQueue.Count > 0)
+                                {
+                                    this.adhocWorker.addRequest((SchedulerRequest)pluginQueue.Dequeue(), true);
+                                }
                             }
                         }
                     }
@@ -969,10 +1014,28 @@ namespace solritra.legacy.troller.common.trolling
         /// </summary>
         public void adhocProcessComplete()
         {
-            log.Info("AdhocProcess: complete: " + solritraApplicationTime);
-            this.adhocWorker.cleanup();
-            this.adhocWorker = null;
-            this.adhocWorkerThread = null;
+            lock (adhocLock)
+            {
+                // shutDown has already stopped and released the worker.
+                if (this.adhocWorker == null)
+                {
+                    return;
+                }
+                // Requests that the heartbeat added after the worker's last read run in a new
+                // thread of the same worker.
+                if (this.adhocWorker.requestCount > 0)
+                {
+                    this.adhocWorkerThread = new System.Threading.Thread(
+                        new System.Threading.ThreadStart(this.adhocWorker.processAddExtendEnd));
+                    this.adhocWorkerThread.Name = threadName("AP");
+                    this.adhocWorkerThread.Start();
+                    return;
+                }
+                log.Info("AdhocProcess: complete: " + solritraApplicationTime);
+                this.adhocWorker.cleanup();
+                this.adhocWorker = null;
+                this.adhocWorkerThread = null;
+            }
         }
 
         /// <summary>
@@ -981,14 +1044,21 @@ namespace solritra.legacy.troller.common.trolling
         /// </summary>
         public void adhocRequestComplete(SchedulerRequest request)
         {
-            /* determine if we have an existing mainworker to handle this trolling request */
-            if (this.mainWorker == null)
+            cycleMutex.WaitOne();
+            try
             {
-                this.createMainWorker();
+                /* determine if we have an existing mainworker to handle this trolling request */
+                if (this.mainWorker == null)
+                {
+                    this.createMainWorker();
+                }
+                this.mainWorker.addRequest(request, true);
+                this.startProcessingThread();
             }
-            this.mainWorker.addRequest(request, true);
-            this.startProcessingThread();
-                
+            finally
+            {
+                cycleMutex.ReleaseMutex();
+            }
         }
 
         public bool readResourceProfiles()
@@ -1043,9 +1113,12 @@ namespace solritra.legacy.troller.common.trolling
         public void PerformProcessingCycle()
         {
             // The flag makes startMainTimer and stopMainTimer do nothing until the cycle
-            // completes. If the cycle fails to start, the flag is never cleared.
+            // completes. If the cycle fails to start, it is cleared at once.
             this._forcedProcess = true;
-            this.MainCycleProcess();
+            if (!this.MainCycleProcess())
+            {
+                this._forcedProcess = false;
+            }
         }
 
         public void AbortProcessingCycle()

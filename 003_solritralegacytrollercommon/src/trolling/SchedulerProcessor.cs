@@ -67,6 +67,11 @@ namespace solritra.legacy.troller.common.trolling
             // Clears any abort left over from a previous cycle so the new cycle is not stopped at
             // once.
             activePlugin.Abort = false;
+            // cleanup drops the client, so a processor that runs again gets a new one.
+            if (restClient == null)
+            {
+                restClient = new SOLRITRARestClient();
+            }
             restClient.Initialize();
         }
 
@@ -82,7 +87,7 @@ namespace solritra.legacy.troller.common.trolling
 
         /// <summary>
         /// Releases the plugin and REST client; after this the processor cannot run again until
-        /// initialize is called, and restClient stays null.
+        /// initialize is called, which makes a new REST client.
         /// </summary>
         public void cleanup()
         {
@@ -258,6 +263,7 @@ namespace solritra.legacy.troller.common.trolling
             catch (Exception ex)
             {
                 log.Error("MainCycle: Exception: " + ex.Message);
+                result = false;
             }
             finally
             {
