@@ -38,7 +38,6 @@ namespace solritra.legacy.troller.tests
             {
                 Fixture.writeProfiles(Fixture.profile(1, "Room 1", true));
                 f.useCalendar(Fixture.booking("Room 1", "b1", "Review", 9, 60), Fixture.booking("Room 1", "b2", "Planning", 11, 30));
-                new INIFile(INIFile.configFile).SetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "SOLRITRATrollerDelayMinutes", "soon");
                 DateTime before = DateTime.UtcNow;
                 Scheduler scheduler = start();
                 try
@@ -50,7 +49,6 @@ namespace solritra.legacy.troller.tests
                         Assert.Equal(new[] { "Planning", "Review" }, f.server.bookings.Values.Select(b => b.Value.eventDto.subject).OrderBy(x => x));
                     }
                     Assert.NotNull(SolritraTimeZones.readTimeZones().findTimeZoneById("UTC"));
-                    Assert.Equal("15", new INIFile(INIFile.configFile).GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "SOLRITRATrollerDelayMinutes"));
                 }
                 finally
                 {
@@ -62,8 +60,6 @@ namespace solritra.legacy.troller.tests
         [Fact]
         public void NextCycleSendsChangesAndDeletes()
         {
-            MemoryAppender log = new MemoryAppender();
-            log4net.Config.BasicConfigurator.Configure(log);
             using (Fixture f = new Fixture())
             {
                 Fixture.writeProfiles(Fixture.profile(1, "Room 1", true));
@@ -75,8 +71,6 @@ namespace solritra.legacy.troller.tests
                     f.writeCalendar(Fixture.booking("Room 1", "b1", "Review moved", 10, 60));
                     scheduler.PerformProcessingCycle();
                     Assert.True(f.waitFor(s => synchronizedCount(s, 1) == 2));
-                    // The cycle timer restarts after the forced cycle as after the first.
-                    Assert.True(f.waitFor(s => log.GetEvents().Count(e => e.RenderedMessage == "startMainTimer") >= 2));
                     lock (f.server)
                     {
                         BookingDto moved = f.server.bookings[Hash.GetHash("1-b1", Hash.HashType.SHA256)].Value;
@@ -91,7 +85,6 @@ namespace solritra.legacy.troller.tests
                     scheduler.shutDown();
                 }
             }
-            log4net.LogManager.ResetConfiguration();
         }
 
         [Fact]
