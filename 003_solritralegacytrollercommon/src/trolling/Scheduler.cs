@@ -597,15 +597,6 @@ namespace solritra.legacy.troller.common.trolling
             {
                 cycleMutex.WaitOne();
 
-                // Requests queued after the worker's last read, such as a newly mapped profile,
-                // run in a new thread of the same worker instead of being dropped with it.
-                if (this.mainWorker != null && this.mainWorker.requestCount > 0 && !this.mainWorker.abort)
-                {
-                    this.mainWorkerThread = null;
-                    this.startProcessingThread();
-                    return;
-                }
-
                 if (!this.requiresOneWorker)
                 {
                     this.mainWorker.cycleComplete -= new SchedulerProcessor.ProcessingFinished(this.mainProcessorComplete);
@@ -864,25 +855,15 @@ namespace solritra.legacy.troller.common.trolling
                                 deleteMessagesList = deleteMessagesList + troll.id.ToString() + ",";
                                 if (command == Scheduler.RESOURCE_MAPPED && !initialMessageProcess)
                                 {
-                                    // The worker's completion changes mainWorker and
-                                    // mainWorkerThread under the same mutex.
-                                    cycleMutex.WaitOne();
-                                    try
+                                    if (mainWorker == null)
                                     {
-                                        if (mainWorker == null)
-                                        {
-                                            this.createMainWorker();
-                                        }
-                                        request = new SchedulerRequest(theProfile, SchedulerOperation.MainTroll);
-                                        // A newly mapped profile goes to the head of the queue so it
-                                        // is processed before the queued bulk work.
-                                        this.mainWorker.addRequest(request, true);
-                                        this.startProcessingThread();
+                                        this.createMainWorker();
                                     }
-                                    finally
-                                    {
-                                        cycleMutex.ReleaseMutex();
-                                    }
+                                    request = new SchedulerRequest(theProfile, SchedulerOperation.MainTroll);
+                                    // A newly mapped profile goes to the head of the queue so it
+                                    // is processed before the queued bulk work.
+                                    this.mainWorker.addRequest(request, true);
+                                    this.startProcessingThread();
                                 }
                             }
                         }
@@ -1044,21 +1025,14 @@ namespace solritra.legacy.troller.common.trolling
         /// </summary>
         public void adhocRequestComplete(SchedulerRequest request)
         {
-            cycleMutex.WaitOne();
-            try
+            /* determine if we have an existing mainworker to handle this trolling request */
+            if (this.mainWorker == null)
             {
-                /* determine if we have an existing mainworker to handle this trolling request */
-                if (this.mainWorker == null)
-                {
-                    this.createMainWorker();
-                }
-                this.mainWorker.addRequest(request, true);
-                this.startProcessingThread();
+                this.createMainWorker();
             }
-            finally
-            {
-                cycleMutex.ReleaseMutex();
-            }
+            this.mainWorker.addRequest(request, true);
+            this.startProcessingThread();
+                
         }
 
         public bool readResourceProfiles()
