@@ -316,7 +316,7 @@ namespace solritra.legacy.troller.common.rest
             if (!string.IsNullOrEmpty(ret))
             {
                 // A character outside the basic plane is a pair of surrogates, kept together.
-                ret = new string(ret.Where((ch, i) => XmlConvert.IsXmlChar(ch)
+                ret = new string(text.Where((ch, i) => XmlConvert.IsXmlChar(ch)
                     || (i + 1 < text.Length && XmlConvert.IsXmlSurrogatePair(text[i + 1], ch))
                     || (i > 0 && XmlConvert.IsXmlSurrogatePair(ch, text[i - 1]))).ToArray());
             }
