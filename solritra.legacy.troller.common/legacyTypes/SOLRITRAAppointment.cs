@@ -87,9 +87,8 @@ namespace solritra.legacy.troller.common.legacyTypes
         private string m_ErrorDescription;
 
         /// <summary>
-        /// Day bit values for the weekday mask kept in _nRecDaysIncluded. The
-        /// RecSunday..RecSaturday properties use the same values as literals, so the two must be
-        /// changed together.
+        /// Day bit values for the weekday mask kept in _nRecDaysIncluded, read and set by the
+        /// RecSunday..RecSaturday properties.
         /// </summary>
         private const byte C_SUNDAY = 1;
         private const byte C_MONDAY = 2;
@@ -142,19 +141,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 1) != 0);
+                return ((this._nRecDaysIncluded & C_SUNDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 1;
+                    this._nRecDaysIncluded |= C_SUNDAY;
                 }
                 else
                 {
-                    // -2 is ~1, so this clears Sunday alone. For example, 0x41 (Sunday and
-                    // Saturday) becomes 0x40.
-                    this._nRecDaysIncluded &= -2;
+                    this._nRecDaysIncluded &= ~C_SUNDAY;
                 }
             }
         }
@@ -164,19 +161,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 2) != 0);
+                return ((this._nRecDaysIncluded & C_MONDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 2;
+                    this._nRecDaysIncluded |= C_MONDAY;
                 }
                 else
                 {
-                    // -3 is ~2, so this clears Monday alone. For example, 0x22 (Monday and Friday)
-                    // becomes 0x20.
-                    this._nRecDaysIncluded &= -3;
+                    this._nRecDaysIncluded &= ~C_MONDAY;
                 }
             }
         }
@@ -186,18 +181,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 4) != 0);
+                return ((this._nRecDaysIncluded & C_TUESDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 4;
+                    this._nRecDaysIncluded |= C_TUESDAY;
                 }
                 else
                 {
-                    // -5 is ~4, which clears only the Tuesday bit.
-                    this._nRecDaysIncluded &= -5;
+                    this._nRecDaysIncluded &= ~C_TUESDAY;
                 }
             }
         }
@@ -207,18 +201,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 8) != 0);
+                return ((this._nRecDaysIncluded & C_WEDNESDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 8;
+                    this._nRecDaysIncluded |= C_WEDNESDAY;
                 }
                 else
                 {
-                    // -9 is ~8, which clears only the Wednesday bit.
-                    this._nRecDaysIncluded &= -9;
+                    this._nRecDaysIncluded &= ~C_WEDNESDAY;
                 }
             }
         }
@@ -228,18 +221,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 0x10) != 0);
+                return ((this._nRecDaysIncluded & C_THURSDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 0x10;
+                    this._nRecDaysIncluded |= C_THURSDAY;
                 }
                 else
                 {
-                    // -17 is ~0x10, which clears only the Thursday bit.
-                    this._nRecDaysIncluded &= -17;
+                    this._nRecDaysIncluded &= ~C_THURSDAY;
                 }
             }
         }
@@ -249,18 +241,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 0x20) != 0);
+                return ((this._nRecDaysIncluded & C_FRIDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 0x20;
+                    this._nRecDaysIncluded |= C_FRIDAY;
                 }
                 else
                 {
-                    // -33 is ~0x20, which clears only the Friday bit.
-                    this._nRecDaysIncluded &= -33;
+                    this._nRecDaysIncluded &= ~C_FRIDAY;
                 }
             }
         }
@@ -270,18 +261,17 @@ namespace solritra.legacy.troller.common.legacyTypes
         {
             get
             {
-                return ((this._nRecDaysIncluded & 0x40) != 0);
+                return ((this._nRecDaysIncluded & C_SATURDAY) != 0);
             }
             set
             {
                 if (value)
                 {
-                    this._nRecDaysIncluded |= 0x40;
+                    this._nRecDaysIncluded |= C_SATURDAY;
                 }
                 else
                 {
-                    // -65 is ~0x40, which clears only the Saturday bit.
-                    this._nRecDaysIncluded &= -65;
+                    this._nRecDaysIncluded &= ~C_SATURDAY;
                 }
             }
         }
