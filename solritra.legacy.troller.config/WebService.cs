@@ -138,7 +138,7 @@ namespace solritra.legacy.troller.config
             
             convertMethod();
             
-            ThreadStart job = new ThreadStart(getRespose);
+            ThreadStart job = new ThreadStart(readResponse);
 
             Thread worker = new Thread(job);
             worker.Start();
@@ -158,7 +158,7 @@ namespace solritra.legacy.troller.config
             request.AllowWriteStreamBuffering = false;
             postData();
 
-            ThreadStart job = new ThreadStart(getRespose);
+            ThreadStart job = new ThreadStart(readResponse);
 
             Thread worker = new Thread(job);
             worker.Start();
@@ -340,7 +340,7 @@ namespace solritra.legacy.troller.config
                         request.AllowWriteStreamBuffering = false;
                         request.ContentType = "text/xml;charset=UTF-8";
                         // The length counts the UTF-8 bytes that the StreamWriter below writes.
-                        request.ContentLength = (long)Encoding.UTF8.GetByteCount(data);
+                        request.ContentLength = Encoding.UTF8.GetByteCount(data);
                     }
                     //Send request.
                     tw = new StreamWriter(request.GetRequestStream());
@@ -384,7 +384,7 @@ namespace solritra.legacy.troller.config
                     request.AllowWriteStreamBuffering = false;
                     request.ContentType = "text/xml";
                     // The length counts the UTF-8 bytes that the StreamWriter below writes.
-                    request.ContentLength = (long)Encoding.UTF8.GetByteCount(sw.ToString());
+                    request.ContentLength = Encoding.UTF8.GetByteCount(sw.ToString());
                     //Send request.  
 
                     tw = new StreamWriter(request.GetRequestStream());
@@ -422,7 +422,7 @@ namespace solritra.legacy.troller.config
         /// Runs on the worker thread started by sendRequest, so handlers are called off the UI
         /// thread.
         /// </summary>
-        private void getRespose()
+        private void readResponse()
         {
             TextReader tr = null;
 
@@ -474,8 +474,8 @@ namespace solritra.legacy.troller.config
                                 // A fresh buffer per read is needed because the same array is
                                 // handed to handlers as CurrentChunk; lBufferSize must be positive
                                 // or Read returns zero and the loop ends at once.
-                                char[] buffur = new char[lBufferSize];
-                                count = tr.Read(buffur, 0, buffur.Length);
+                                char[] buffer = new char[lBufferSize];
+                                count = tr.Read(buffer, 0, buffer.Length);
                                 if (count > 0)
                                 {
                                     ++reads;
@@ -488,7 +488,7 @@ namespace solritra.legacy.troller.config
                                         evt.NumberOfReads = reads;
                                         // Only the first CurrentByteCount chars of the chunk are
                                         // valid; the tail of the last read keeps zeros.
-                                        evt.CurrentChunk = buffur;
+                                        evt.CurrentChunk = buffer;
                                         OnReceiveDataEvent(this, evt);
                                         // check to see if we need to stop!
                                         if (evt.Cancel)
@@ -497,7 +497,7 @@ namespace solritra.legacy.troller.config
                                         }
                                     }
                                 }
-                                buffur = null;
+                                buffer = null;
                             }
 
                             // The final Done event carries an empty chunk and is skipped when a

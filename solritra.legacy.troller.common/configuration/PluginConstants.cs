@@ -181,7 +181,7 @@ namespace solritra.legacy.troller.common.configuration
         /// <summary>
         /// PlanonEnterprise Web Service verified (password)
         /// </summary>
-        public const string PLUGIN_WEB_SERVICE_VERiFIED = "WebServiceRootVerified";
+        public const string PLUGIN_WEB_SERVICE_VERIFIED = "WebServiceRootVerified";
 
         /// <summary>
         /// Constant for Space Unit ID (both space and unit code)

@@ -179,7 +179,7 @@ namespace solritra.legacy.troller.common.misc
             // plaintext is never longer than ciphertext.
             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
-            // Start decrpyting. Read may return less than all, so it is called until the end.
+            // Start decrypting. Read may return less than all, so it is called until the end.
             int decryptedByteCount = 0;
             int read;
             while ((read = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)

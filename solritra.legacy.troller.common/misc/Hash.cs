@@ -53,10 +53,10 @@ namespace solritra.legacy.troller.common.misc
                     throw new ArgumentException("Invalid hash type", "hashType");
             }
 
-            // covert the text to hash to bytes (having our desired encoding)
+            // convert the text to hash to bytes (having our desired encoding)
             byte[] bytesToHash = Encoding.UTF8.GetBytes(text);
 
-            // compute hast from the bytes of text
+            // compute hash from the bytes of text
             byte[] hashResultBytes;
             using (hasher)
             {
@@ -72,7 +72,7 @@ namespace solritra.legacy.troller.common.misc
                 hashResultString += string.Format("{0:x2}", b);
             }
 
-            // return the hassh string
+            // return the hash string
             return hashResultString;
         }
     }

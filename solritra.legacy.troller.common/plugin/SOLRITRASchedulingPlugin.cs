@@ -118,12 +118,12 @@ namespace solritra.legacy.troller.common.plugin
         /// </summary>
         private char getAttendeeSeparator()
         {
-            char seperator = ',';
+            char separator = ',';
             if(Name == "SOLRITRAExchange2010Plugin" || Name == "SOLRITRAExchangeEWSPlugin" || Name == "RMSPPCWSPlugin")
             {
-                seperator = ';';
+                separator = ';';
             }
-            return seperator;
+            return separator;
         }
         /// <summary>
         /// Returns 0 on success, and -2 when the ProgID is not registered or creating the object

@@ -362,7 +362,7 @@ namespace solritra.legacy.troller.common.rest
         /// </summary>
         public int CompareTo(BookingAuxiliaryDto other)
         {
-            //User should ignore differences in leading and trailing whitspace  IT002-4806
+            //User should ignore differences in leading and trailing whitespace  IT002-4806
             string thisValue = stripWhiteSpace(this._auxText1);
             // Throws NullReferenceException if other is null.
             string otherValue = stripWhiteSpace(other._auxText1);

@@ -88,8 +88,8 @@ namespace solritra.legacy.troller.common.rest
             appt.idAppointmentID = Convert.ToInt32(id);
             // The external id is built as "room-appointment", so everything after the first dash
             // is the appointment id; with no dash IndexOf gives -1 and the whole string is kept.
-            var postion = _externalBookingId.IndexOf('-');
-            string externalId = _externalBookingId.Substring(postion + 1);
+            var position = _externalBookingId.IndexOf('-');
+            string externalId = _externalBookingId.Substring(position + 1);
             appt.idSCHAppointmentID = externalId;
             appt.idRoomID = Convert.ToInt32(_locationId);
             appt.utcStartTime = TimeConversions.ConvertJavaMillisToDateTime(startDateTimeMillis);

@@ -27,7 +27,7 @@ namespace solritra.legacy.troller.common.trolling
     /// 
     ///     A. Multithreading
     ///     1. The ..MainTimer.Interval takes milliseconds
-    ///     2. Timers require a seperate thread from the main thread
+    ///     2. Timers require a separate thread from the main thread
     ///     http://www.codeproject.com/Reports/33210/Understanding-Systemthreading-Timer.aspx
     /// 
     /// </summary>
@@ -53,7 +53,7 @@ namespace solritra.legacy.troller.common.trolling
         #endregion
 
         #region member variables/properties
-        private int hearbeatPerMinuteCounter;
+        private int heartbeatPerMinuteCounter;
         private SOLRITRASchedulingPlugin _activePlugin;
         private SchedulerProcessor mainWorker;
         private System.Timers.Timer mainTimer;
@@ -259,7 +259,7 @@ namespace solritra.legacy.troller.common.trolling
             // This is the number of heartbeats in one minute. It counts down in the heartbeat
             // handler and in ProcessMessages to limit the "periodic log" lines to about one per
             // minute.
-            hearbeatPerMinuteCounter = 60 / heartbeatSeconds;
+            heartbeatPerMinuteCounter = 60 / heartbeatSeconds;
 
             if (mainDelayMinutes < 5 || mainDelayMinutes > 30)
             {
@@ -524,7 +524,7 @@ namespace solritra.legacy.troller.common.trolling
                 {
                     log.Error("MainCycle: No plugin selected");
                     // The early returns still pass through finally, which releases the mutex and
-                    // client. The explicit release at 458 means cleanup runs twice on that path.
+                    // client. The explicit release below means cleanup runs twice on that path.
                     return resultResource;
                 }
 
@@ -737,10 +737,10 @@ namespace solritra.legacy.troller.common.trolling
                    
                     // Post-decrement compares the old value, so the log fires when the counter
                     // reaches 1 and then resets.
-                    if (hearbeatPerMinuteCounter-- <= 1)
+                    if (heartbeatPerMinuteCounter-- <= 1)
                     {
                         log.Info("*** solritraHeartbeat: periodic log (no server found).  HeartBeating every " + heartbeatSeconds + " seconds");
-                        hearbeatPerMinuteCounter = 60/heartbeatSeconds;
+                        heartbeatPerMinuteCounter = 60/heartbeatSeconds;
                     }
                 }
             }
@@ -791,11 +791,11 @@ namespace solritra.legacy.troller.common.trolling
 
         public int ProcessMessages(TrollerMessagesDto trollerMessageList, bool initialMessageProcess)
         {
-            int nbrrMsgs = 0;
-            if (hearbeatPerMinuteCounter-- <= 1)
+            int messageCount = 0;
+            if (heartbeatPerMinuteCounter-- <= 1)
             {
                 log.Info("*** solritraHeartbeat: periodic log.  HeartBeating every " + heartbeatSeconds + " seconds");
-                hearbeatPerMinuteCounter = 60 / heartbeatSeconds;
+                heartbeatPerMinuteCounter = 60 / heartbeatSeconds;
             }
             else if (trollerMessageList != null && trollerMessageList.Count > 0)
             {
@@ -983,10 +983,10 @@ namespace solritra.legacy.troller.common.trolling
 
                 pluginQueue.Clear();
                 pluginQueue = null;
-                nbrrMsgs = trollerMessageList.Count;
+                messageCount = trollerMessageList.Count;
             }
 
-            return nbrrMsgs;
+            return messageCount;
         }
 
         /// <summary>

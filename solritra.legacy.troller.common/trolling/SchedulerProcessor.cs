@@ -378,8 +378,8 @@ namespace solritra.legacy.troller.common.trolling
                         // processAdhocRequest; everything after the first dash is the plugin's id.
                         // With no dash, IndexOf returns -1 and the whole string is used.
                         int index = request.bookingRequest.externalBookingId.IndexOf('-');
-                        string extenalCompositeId = request.bookingRequest.externalBookingId.Substring(index + 1);
-                        appt = (SOLRITRAAppointment)activePlugin.GetAppointment(extenalCompositeId, request.bookingRequest.resourceProfileId);
+                        string externalCompositeId = request.bookingRequest.externalBookingId.Substring(index + 1);
+                        appt = (SOLRITRAAppointment)activePlugin.GetAppointment(externalCompositeId, request.bookingRequest.resourceProfileId);
                     }
                     // The end time is set for every operation, since extend and end change only
                     // the end of an existing booking.
