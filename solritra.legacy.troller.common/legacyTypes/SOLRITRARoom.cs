@@ -282,7 +282,7 @@ namespace solritra.legacy.troller.common.legacyTypes
         /// </summary>
         public object GetObject()
         {
-            return (object)this;
+            return this;
         }
 
 

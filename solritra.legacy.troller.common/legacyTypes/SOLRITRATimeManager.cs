@@ -28,7 +28,6 @@ namespace solritra.legacy.troller.common.legacyTypes
         /// </summary>
         public void resetCurrentTimeZone()
         {
-            this.currentTimeZone = null;
             this.currentTimeZone = new SolritraTimeZone();
         }
 
@@ -70,8 +69,7 @@ namespace solritra.legacy.troller.common.legacyTypes
 
             // This adds the offset that GetUTC subtracts, so GetUTC followed by this returns the
             // starting time; supportDls is not used.
-            DateTime newDT = utctime.AddMilliseconds(this.currentTimeZone.offset);
-            return newDT;
+            return utctime.AddMilliseconds(this.currentTimeZone.offset);
 
         }
 
@@ -110,8 +108,7 @@ namespace solritra.legacy.troller.common.legacyTypes
                 timeZones = null;
             }
             
-            DateTime dt = System.DateTime.UtcNow.AddMilliseconds(this.currentTimeZone.offset);
-            return dt;
+            return System.DateTime.UtcNow.AddMilliseconds(this.currentTimeZone.offset);
 
         }
 

@@ -48,7 +48,7 @@ namespace solritra.legacy.troller.common.misc
             try
             {
                 if (oLocalInterface == null) { return null; }
-                return (object)oLocalInterface.GetType().InvokeMember(name, BindingFlags.GetProperty, null, oLocalInterface, null);
+                return oLocalInterface.GetType().InvokeMember(name, BindingFlags.GetProperty, null, oLocalInterface, null);
             }
             catch { return null; }
         }
@@ -141,8 +141,7 @@ namespace solritra.legacy.troller.common.misc
                     return null;
                 }
 
-                object result = (object)localInterfaceType.InvokeMember(name, BindingFlags.InvokeMethod, null, oLocalInterface, arguments);
-                return result;
+                return localInterfaceType.InvokeMember(name, BindingFlags.InvokeMethod, null, oLocalInterface, arguments);
 
             }
             catch (Exception)

@@ -15,8 +15,7 @@ namespace solritra.legacy.troller.common.misc
             DateTime startDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // Java milliseconds are converted to ticks at 10000 per millisecond. For example,
             // 86400000 gives 1970-01-02 UTC.
-            DateTime datet = startDate.Add(new TimeSpan(javaMS * TimeSpan.TicksPerMillisecond));
-            return datet;
+            return startDate.Add(new TimeSpan(javaMS * TimeSpan.TicksPerMillisecond));
         }
 
         /// <summary>
@@ -33,15 +32,13 @@ namespace solritra.legacy.troller.common.misc
             {
                 dateTime = dateTime.ToUniversalTime();
             }
-            long javaMS = (dateTime.Ticks - startDate.Ticks) / TimeSpan.TicksPerMillisecond;
-            return javaMS;
+            return (dateTime.Ticks - startDate.Ticks) / TimeSpan.TicksPerMillisecond;
         }
 
         public static Int64 ConvertTicksToJavaMillis(Int64 ticks)
         {
             DateTime startDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            long javaMS = (ticks - startDate.Ticks) / TimeSpan.TicksPerMillisecond;
-            return javaMS;
+            return (ticks - startDate.Ticks) / TimeSpan.TicksPerMillisecond;
         }
     }
 }

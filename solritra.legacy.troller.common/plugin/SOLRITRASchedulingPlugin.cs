@@ -42,11 +42,6 @@ namespace solritra.legacy.troller.common.plugin
             // new list, so rooms built from the old profiles are not kept.
             set
             {
-                if (_profiles != null)
-                {
-                    _profiles = null;
-                }
-
                 _profiles = value;
 
                 roomManager.ClearRooms();
@@ -119,7 +114,7 @@ namespace solritra.legacy.troller.common.plugin
         private char getAttendeeSeparator()
         {
             char separator = ',';
-            if(Name == "SOLRITRAExchange2010Plugin" || Name == "SOLRITRAExchangeEWSPlugin" || Name == "RMSPPCWSPlugin")
+            if(Name == solritra.legacy.troller.common.configuration.PluginConstants.EXCHANGE_2010 || Name == solritra.legacy.troller.common.configuration.PluginConstants.EXCHANGE_EWS || Name == solritra.legacy.troller.common.configuration.PluginConstants.PEOPLECUBE)
             {
                 separator = ';';
             }
@@ -472,9 +467,7 @@ namespace solritra.legacy.troller.common.plugin
             BookingDto booking = new BookingDto(appt,getAttendeeSeparator(),Name);
             
             // Any non-zero comparison result counts as a change.
-            bool retVal = booking.CompareTo(currentBooking) == 0 ? false : true;
-
-            return retVal;
+            return booking.CompareTo(currentBooking) != 0;
         }
         public void ModifyAppointment(solritra.legacy.troller.common.legacyTypes.IRMSAppointment iAppt)
         {
@@ -552,8 +545,7 @@ namespace solritra.legacy.troller.common.plugin
         
         public IRMSAppointment CreateAppointment()
         {
-            SOLRITRAAppointment appt = new SOLRITRAAppointment();
-            return appt;
+            return new SOLRITRAAppointment();
         }
 
         public solritra.legacy.troller.common.legacyTypes.IRMSAppointment GetAppointment(string externalAppointmentID, Int64 roomId)
@@ -660,8 +652,7 @@ namespace solritra.legacy.troller.common.plugin
         #region Email Methods
         public bool SendEmail (string MessageTo, string MessageCC, string Subject, string Message)
         {
-            bool result = trollCycleRestClient.sendEmail(MessageTo, MessageCC, Subject, Message);
-            return result;
+            return trollCycleRestClient.sendEmail(MessageTo, MessageCC, Subject, Message);
         }
         #endregion
 

@@ -26,7 +26,6 @@ namespace solritra.legacy.troller.common.rest
                         // Starts this instance with an empty cache.
                         if(clearCache)
                         {
-                                credentialCache = null;
                                 credentialCache = new CredentialCache();
                         }
                 }

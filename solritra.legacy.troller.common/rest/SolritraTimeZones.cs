@@ -27,12 +27,11 @@ namespace solritra.legacy.troller.common.rest
         /// </summary>
         public SolritraTimeZone findTimeZoneById(string id)
         {
-            SolritraTimeZone tz = this.Find(new Predicate<SolritraTimeZone>(
+            return this.Find(new Predicate<SolritraTimeZone>(
                 delegate(SolritraTimeZone zone)
                 {
                     return (zone.id == id);
                 }));
-            return tz;
         }
 
         /// <summary>
@@ -40,12 +39,11 @@ namespace solritra.legacy.troller.common.rest
         /// </summary>
         public SolritraTimeZone findTimeZoneByLocalId(long localId)
         {
-            SolritraTimeZone tz = Find(new Predicate<SolritraTimeZone>(
+            return Find(new Predicate<SolritraTimeZone>(
                 delegate(SolritraTimeZone zone)
                 {
                     return zone.localId == localId;
                 }));
-            return tz;
         }
 
         /// <summary>

@@ -342,8 +342,6 @@ namespace solritra.legacy.troller.common.trolling
             if (restClient != null)
             {
                 restClient.cleanup();
-                // Only the local parameter is cleared; the caller's reference is unaffected.
-                restClient = null;
             }
         }
 
@@ -506,8 +504,8 @@ namespace solritra.legacy.troller.common.trolling
                 INIFile iniFile = new INIFile(INIFile.configFile);
                 bool windowsAuthentication = false;
                 bool certAuthentication = false;
-                bool.TryParse(iniFile.GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "CertificateAuthentication", "false"), out certAuthentication);
-                bool.TryParse(iniFile.GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, "WindowsAuthentication", "false"), out windowsAuthentication);
+                bool.TryParse(iniFile.GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, PluginConstants.CERTIFICATE_AUTHENTICATION, "false"), out certAuthentication);
+                bool.TryParse(iniFile.GetValue(INIFile.PLUGIN_CONFIGURATION_SECTION, PluginConstants.WINDOWS_AUTHENTICATION, "false"), out windowsAuthentication);
                 if ((windowsAuthentication == false && certAuthentication == false) || (windowsAuthentication == true && certAuthentication == false))
                     {
                     log.Info("<< Connecting to Exchange Server using user-password method. >>");
@@ -580,8 +578,7 @@ namespace solritra.legacy.troller.common.trolling
             {
                 cycleMutex.ReleaseMutex();
                 if (restClient != null)
-                    restClient.cleanup();                
-                    restClient = null;
+                    restClient.cleanup();
             }
             return resultResource;
         }
