@@ -55,8 +55,7 @@ namespace solritra.legacy.troller.common.legacyTypes
         /// </summary>
         public SOLRITRAAppointment Item(int index)
         {
-            SOLRITRAAppointment _ = appointmentCollection[index - 1];
-            return (SOLRITRAAppointment)(appointmentCollection[index - 1]);
+            return appointmentCollection[index - 1];
         }
 
         /// <summary>
@@ -174,7 +173,7 @@ namespace solritra.legacy.troller.common.legacyTypes
         /// </summary>
         public SOLRITRAAppointment ConflictingAppt(int index)
         {
-            return (SOLRITRAAppointment)(m_Conflict[index]);
+            return m_Conflict[index];
         }
 
         public SOLRITRAAppointment GetBaseAppointmentByID(long AppointmentID)
@@ -187,10 +186,8 @@ namespace solritra.legacy.troller.common.legacyTypes
         /// </summary>
         public SOLRITRAAppointment GetBaseAppointmentByID(long AppointmentID, bool bFixAllDayTimes)
         {
-            SOLRITRAAppointment retVal = null;
             log.Warn("GetBaseAppointmentByID");
-          
-            return retVal;
+            return null;
         }
 
         public int GetAppointmentByID(long AppointmentID)

@@ -320,7 +320,7 @@ namespace solritra.legacy.troller.common.legacyTypes
             solritra.legacy.troller.common.rest.SolritraTimeZone localTimeZone = new solritra.legacy.troller.common.rest.SolritraTimeZone();
             try
             {
-                solritra.legacy.troller.common.rest.SolritraTimeZones localTimeZones = (solritra.legacy.troller.common.rest.SolritraTimeZones) solritra.legacy.troller.common.misc.XMLFileSerializer.DeserializeFromXML<solritra.legacy.troller.common.rest.SolritraTimeZones>(solritra.legacy.troller.common.rest.SolritraTimeZones.SolritraTimeZoneDataFile);
+                solritra.legacy.troller.common.rest.SolritraTimeZones localTimeZones = solritra.legacy.troller.common.misc.XMLFileSerializer.DeserializeFromXML<solritra.legacy.troller.common.rest.SolritraTimeZones>(solritra.legacy.troller.common.rest.SolritraTimeZones.SolritraTimeZoneDataFile);
                 localTimeZone = localTimeZones.findTimeZoneByLocalId(tzId);
             }
             catch (Exception ex)

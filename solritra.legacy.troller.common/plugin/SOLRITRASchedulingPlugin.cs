@@ -369,59 +369,59 @@ namespace solritra.legacy.troller.common.plugin
 
         }    
 
-            public string LoadRoomSetting(int RoomID, string KeyName, string DefaultValue)
-            {
-                return LoadRoomSetting(RoomID, KeyName, DefaultValue, false);
-            }
+        public string LoadRoomSetting(int RoomID, string KeyName, string DefaultValue)
+        {
+            return LoadRoomSetting(RoomID, KeyName, DefaultValue, false);
+        }
 
 
 
         #region Debug Methods
 
-               public bool DebugPost(short MessageType, string Message, int Extended = 0)
-               {
-                    
-                    // The short is converted to the enum without a range check. A number that is
-                    // not defined in the enum falls to the default branch and is logged at Debug.
-                    solritra.legacy.troller.common.legacyTypes.SOLRITRADebugMessageType msgType = (SOLRITRADebugMessageType)Enum.ToObject(typeof(SOLRITRADebugMessageType), MessageType);
-                    return DebugPost(msgType, Message, Extended);
-               }
+        public bool DebugPost(short MessageType, string Message, int Extended = 0)
+        {
+
+            // The short is converted to the enum without a range check. A number that is
+            // not defined in the enum falls to the default branch and is logged at Debug.
+            solritra.legacy.troller.common.legacyTypes.SOLRITRADebugMessageType msgType = (SOLRITRADebugMessageType)Enum.ToObject(typeof(SOLRITRADebugMessageType), MessageType);
+            return DebugPost(msgType, Message, Extended);
+        }
 
 
-               public bool DebugPost(short MessageType, string Message)
-               {
-                    log.Debug("DebugPost_2");
-                    solritra.legacy.troller.common.legacyTypes.SOLRITRADebugMessageType msgType = (SOLRITRADebugMessageType)Enum.ToObject(typeof(SOLRITRADebugMessageType), MessageType);
-                    return DebugPost(msgType, Message, 0);
-               }
+        public bool DebugPost(short MessageType, string Message)
+        {
+            log.Debug("DebugPost_2");
+            solritra.legacy.troller.common.legacyTypes.SOLRITRADebugMessageType msgType = (SOLRITRADebugMessageType)Enum.ToObject(typeof(SOLRITRADebugMessageType), MessageType);
+            return DebugPost(msgType, Message, 0);
+        }
 
-               /// <summary>
-               /// Error, Warning and Attention map to the log4net Error, Warn and Info levels.
-               /// Every other type is logged at Debug.
-               /// </summary>
-               private bool DebugPost(SOLRITRADebugMessageType MessageType, string Message, int Extended)
-               {
-                    switch (MessageType)
-                    {
-                       case SOLRITRADebugMessageType.Error:
-                      log.Error(Message);
-                       break;
+        /// <summary>
+        /// Error, Warning and Attention map to the log4net Error, Warn and Info levels.
+        /// Every other type is logged at Debug.
+        /// </summary>
+        private bool DebugPost(SOLRITRADebugMessageType MessageType, string Message, int Extended)
+        {
+            switch (MessageType)
+            {
+                case SOLRITRADebugMessageType.Error:
+                    log.Error(Message);
+                    break;
 
-                       case SOLRITRADebugMessageType.Warning:
-                      log.Warn(Message);
-                              break;
+                case SOLRITRADebugMessageType.Warning:
+                    log.Warn(Message);
+                    break;
 
-                       case SOLRITRADebugMessageType.Attention:
-                      log.Info(Message);
-                       break;
+                case SOLRITRADebugMessageType.Attention:
+                    log.Info(Message);
+                    break;
 
-                       default:
-                      log.Debug(Message);
-                       break;
-                      }
+                default:
+                    log.Debug(Message);
+                    break;
+            }
 
-                   return true;
-               }
+            return true;
+        }
 
 
 

@@ -344,7 +344,7 @@ namespace solritra.legacy.troller.common.rest
          *
          * \brief   Compare to.
          *
-         * \post    if the BookingAuxillaryDto objects are the same, i.e. are equal, zero is returned,
+         * \post    if the BookingAuxiliaryDto objects are the same, i.e. are equal, zero is returned,
          *  otherwise one is returned.  A zero means that the objects are the same, a non zero 
          *  means that some property of the object has changed.
          *
