@@ -11,7 +11,7 @@ namespace solritra.legacy.troller.tests
         /// <summary>
         /// Writes a time zone file with one zone, local id 1, one hour east of UTC.
         /// </summary>
-        public static void writeTimeZoneFile()
+        private static void writeTimeZoneFile()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(SolritraTimeZones.SolritraTimeZoneDataFile));
             SolritraTimeZones zones = new SolritraTimeZones();

@@ -788,7 +788,6 @@ namespace solritra.legacy.troller.common.rest
                 {
                     log.Debug("saveResourceProfiles response: " + response.Data.Count + " profiles");
                     profiles.Clear();
-                    profiles = null;
                     profiles = response.Data;
                 }
             }

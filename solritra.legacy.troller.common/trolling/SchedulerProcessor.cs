@@ -356,7 +356,6 @@ namespace solritra.legacy.troller.common.trolling
 
                 activePlugin.profileUpdateEvent += updateBookingsEvent;
 
-                int count = requestCount;
                 log.Debug("AdhocProcess: Work count: " + requestCount);
 
                 for (SchedulerRequest request = nextRequest; (request != null); request = nextRequest)
@@ -396,7 +395,7 @@ namespace solritra.legacy.troller.common.trolling
 
                         // This plugin applies the change again here and reports completion
                         // directly instead of going through a follow-up troll.
-                        if (activePlugin.Name == "SOLRITRALotusNotesPlugin")
+                        if (activePlugin.Name == PluginConstants.LOTUSNOTES)
                         {
                             switch (request.schedulerOperation)
                             {
