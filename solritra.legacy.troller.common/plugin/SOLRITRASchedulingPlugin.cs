@@ -94,10 +94,10 @@ namespace solritra.legacy.troller.common.plugin
             String solritra_password = iniFile.GetValue(solritra.legacy.troller.common.configuration.INIFile.CONFIGURATION_SECTION, solritra.legacy.troller.common.configuration.INIFile.SOLRITRA_PASSWORD);
             String trollerId    = iniFile.GetValue(solritra.legacy.troller.common.configuration.INIFile.CONFIGURATION_SECTION, solritra.legacy.troller.common.configuration.INIFile.SOLRITRA_TROLLER_ID);
             // If the configuration file has no max delete segment, "1500" is used.
-            String deleteSegment = iniFile.GetValue(solritra.legacy.troller.common.configuration.INIFile.CONFIGURATION_SECTION, solritra.legacy.troller.common.configuration.INIFile.SOLRITRA_MAX_DELETE_SEGMENT, "1500");
+            String maxDeleteSegment = iniFile.GetValue(solritra.legacy.troller.common.configuration.INIFile.CONFIGURATION_SECTION, solritra.legacy.troller.common.configuration.INIFile.SOLRITRA_MAX_DELETE_SEGMENT, "1500");
 
             trollCycleRestClient = new solritra.legacy.troller.common.rest.SOLRITRARestClient();
-            trollCycleRestClient.Initialize(solritra_url, solritra_user, solritra_password, trollerId, deleteSegment);
+            trollCycleRestClient.Initialize(solritra_url, solritra_user, solritra_password, trollerId, maxDeleteSegment);
         }
 
         private void releaseTrollCycleRestClient(){

@@ -30,7 +30,7 @@ namespace solritra.legacy.troller.common.rest
         private string username;
         private string password;
         private string trollerName;
-        private string urlMax;
+        private string maxDeleteSegment;
 
         static private long _callCounter = 0;
 
@@ -57,13 +57,13 @@ namespace solritra.legacy.troller.common.rest
             string password = configFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_PASSWORD);
             string trollerName = configFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_TROLLER_ID);
             // If the configuration has no value for this key, "1500" is used.
-            string urlMax = configFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_MAX_DELETE_SEGMENT, "1500");
+            string maxDeleteSegment = configFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_MAX_DELETE_SEGMENT, "1500");
             configFile = null;
 
-            return Initialize(url, username, password, trollerName, urlMax); 
+            return Initialize(url, username, password, trollerName, maxDeleteSegment); 
         }
 
-        public bool Initialize(string solritraUrl, string username, string encryptedPassword, string trollerName, string urlMax) 
+        public bool Initialize(string solritraUrl, string username, string encryptedPassword, string trollerName, string maxDeleteSegment) 
         {
             this.solritraUrl = solritraUrl;
             this.username = username;
@@ -71,7 +71,7 @@ namespace solritra.legacy.troller.common.rest
             // memory and given to the authenticator.
             this.password = Encryption.Decrypt(encryptedPassword);
             this.trollerName = trollerName;
-            this.urlMax = urlMax;
+            this.maxDeleteSegment = maxDeleteSegment;
 
             // An empty URL returns false before the old client is cleaned up, so an
             // already-initialised client stays in use.

@@ -77,7 +77,7 @@ namespace solritra.legacy.troller.common.trolling
         private String username;
         private String password;
         private String trollerName;
-        private String urlMax;
+        private String maxDeleteSegment;
         private int heartbeatSeconds = 5;
         private int mainDelayMinutes = 15;
         private String pluginName = "";
@@ -239,7 +239,7 @@ namespace solritra.legacy.troller.common.trolling
             this.username = iniFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_USER);
             this.password = iniFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_PASSWORD);
             this.trollerName = iniFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_TROLLER_ID);
-            this.urlMax = iniFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_MAX_DELETE_SEGMENT, "1500");
+            this.maxDeleteSegment = iniFile.GetValue(INIFile.CONFIGURATION_SECTION, INIFile.SOLRITRA_MAX_DELETE_SEGMENT, "1500");
             iniFile = null;
 
             // TryParse sets heartbeatSeconds to 0 on failure before the fallback to 5. A null
@@ -333,7 +333,7 @@ namespace solritra.legacy.troller.common.trolling
         private SOLRITRARestClient newRestClient()
         {
             SOLRITRARestClient restClient = new SOLRITRARestClient();
-            restClient.Initialize(this.solritraUrl, this.username, this.password, this.trollerName, this.urlMax);
+            restClient.Initialize(this.solritraUrl, this.username, this.password, this.trollerName, this.maxDeleteSegment);
             return restClient;
         }
 
@@ -492,7 +492,7 @@ namespace solritra.legacy.troller.common.trolling
 
         public bool MainCycleProcess()
         {
-            bool resultResource = false;
+            bool processStarted = false;
             SOLRITRARestClient restClient = null;
 
             try
@@ -523,7 +523,7 @@ namespace solritra.legacy.troller.common.trolling
                     log.Error("MainCycle: No plugin selected");
                     // The early returns still pass through finally, which releases the mutex and
                     // client. The explicit release below means cleanup runs twice on that path.
-                    return resultResource;
+                    return processStarted;
                 }
 
                 restClient = newRestClient();
@@ -533,7 +533,7 @@ namespace solritra.legacy.troller.common.trolling
                 {
                     log.Error("MainCycle: Unable to access SOLRITRA Server Info. Check connection to SOLRITRA Server at: " + restClient.SOLRITRAUrl);
                     this.releaseRestClient(restClient);
-                    return resultResource;
+                    return processStarted;
                 }
 
                 Process currentProcess = Process.GetCurrentProcess();
@@ -568,7 +568,7 @@ namespace solritra.legacy.troller.common.trolling
                 // for over 30 minutes.
                 this.lastTrollTime = DateTime.UtcNow;
                 this.startProcessingThread();
-                resultResource = true;
+                processStarted = true;
             }
             catch (Exception e)
             {
@@ -580,7 +580,7 @@ namespace solritra.legacy.troller.common.trolling
                 if (restClient != null)
                     restClient.cleanup();
             }
-            return resultResource;
+            return processStarted;
         }
 
         /// <summary>
